@@ -1,0 +1,8 @@
+namespace WelroLio.Capsure.UI
+{
+    public interface IOfflineCacheSyncDialogShower
+    {
+        string GetSaveCacheArchiveFilePath();
+        string GetOpenCacheArchiveFilePath();
+    }
+}

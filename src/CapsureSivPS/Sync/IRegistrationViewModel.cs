@@ -1,0 +1,9 @@
+using System.Windows.Input;
+
+namespace WelroLio.Capsure.UI
+{
+    public interface IRegistrationViewModel
+    {
+        ICommand RegisterCommand { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace WelroLio.Capsure.UI
+{
+    public interface ISyncErrorViewShower
+    {
+        bool HasErrorsOrWarningsToShow { get; }
+        void ShowErrorView();
+    }
+}

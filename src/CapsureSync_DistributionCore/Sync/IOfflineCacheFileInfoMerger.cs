@@ -1,0 +1,7 @@
+namespace WelroLio.Capsure.Core.Sync
+{
+    public interface IOfflineCacheFileInfoMerger
+    {
+        void UpdateNextSyncActionForCacheDownload(string deviceId);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace WelroLio.Capsure.Core.Sync
+{
+    public interface IOfflineCacheSyncModel : IFileDownloadingSyncModel
+    {
+        void BeginCacheSync(bool isBackup, Action syncEndAction);
+    }
+}

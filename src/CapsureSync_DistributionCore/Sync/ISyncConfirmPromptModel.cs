@@ -1,0 +1,9 @@
+using System;
+
+namespace WelroLio.Capsure.Core.Sync
+{
+    public interface ISyncConfirmPromptModel
+    {
+        void ConfirmContinueSyncWithUser(string deviceId, Action continueAction, Action declineAction);
+    }
+}

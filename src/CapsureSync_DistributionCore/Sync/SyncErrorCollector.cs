@@ -1,0 +1,16 @@
+using System.ServiceModel;
+using log4net;
+using WelroLio.Capsure.Core.Properties;
+
+namespace WelroLio.Capsure.Core.Sync
+{
+    public enum SyncErrorGroupTypes
+    {
+        NotSet = 0,
+        FileInfoSync,
+        FullSync,
+        ExportMeasurements,
+        FileUpload,
+        OfflineCacheSync
+    }
+}

@@ -1,0 +1,9 @@
+using System.ServiceModel;
+
+namespace WelroLio.Capsure.Core.WebService
+{
+    public interface ISyncWebServiceFactory
+    {
+        ISyncWebServiceClient SyncWebServiceClient { get; }
+    }
+}
