@@ -1,0 +1,7 @@
+namespace WelroLio.Core.Config
+{
+    public interface IInjectionContainerFactory
+    {
+        T GetInstance<T>();
+    }
+}

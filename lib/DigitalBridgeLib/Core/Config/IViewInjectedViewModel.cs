@@ -1,0 +1,10 @@
+namespace WelroLio.Core.Config
+{
+    /// <summary>
+    /// A view model that is handed the view it serves when that view is created.
+    /// </summary>
+    public interface IViewInjectedViewModel<TView>
+    {
+        TView View { get; set; }
+    }
+}

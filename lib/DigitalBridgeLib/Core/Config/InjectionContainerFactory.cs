@@ -1,0 +1,11 @@
+namespace WelroLio.Core.Config
+{
+    [InjectedSingleton]
+    public class InjectionContainerFactory : IInjectionContainerFactory
+    {
+        public T GetInstance<T>()
+        {
+            return InjectionContainer.GetInstance<T>();
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Windows.Threading;
+using WelroLio.Core.Config;
+
+namespace WelroLio.Core.UI
+{
+    /// <summary>
+    /// Wraps the dispatcher of the thread that created the app's objects (the UI thread).
+    /// </summary>
+    [InjectedSingleton]
+    public class DispatcherWrapper : IDispatcherWrapper
+    {
+        public DispatcherWrapper()
+        {
+            Dispatcher = Dispatcher.CurrentDispatcher;
+        }
+
+        public Dispatcher Dispatcher { get; private set; }
+
+        public void SafeDispatch(Action action)
+        {
+            Dispatcher.SafeDispatch(action, false);
+        }
+
+        public void SafeDispatch(Action action, bool isAsync)
+        {
+            Dispatcher.SafeDispatch(action, isAsync);
+        }
+
+        public T SafeDispatch<T>(Func<T> func)
+        {
+            if (Dispatcher.CheckAccess())
+                return func();
+
+            return (T)Dispatcher.Invoke(DispatcherPriority.Normal, func);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace WelroLio.Core.UI
+{
+    public interface IAppLevelModel : IAppLevelModelBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelroLio.Core.UI
+{
+    public interface IAppLevelModelBase
+    {
+        string Title { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace WelroLio.Core.UI
+{
+    /// <summary>
+    /// Holds a request to quit the app while work that must not be cut off is running.
+    /// </summary>
+    public interface IAppQuitRequestTracker
+    {
+        void SuspendQuit();
+
+        void ResumeQuit();
+    }
+}

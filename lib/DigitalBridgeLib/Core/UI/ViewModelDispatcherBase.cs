@@ -1,0 +1,62 @@
+using System;
+using System.Windows;
+using WelroLio.Core.Config;
+
+namespace WelroLio.Core.UI
+{
+    /// <summary>
+    /// A view model that is joined to its view when the view is created, and runs view work on the UI dispatcher.
+    /// </summary>
+    public abstract class ViewModelDispatcherBase<TView> : ViewModelBase, IViewInjectedViewModel<TView> where TView : class
+    {
+        private readonly IDispatcherWrapper _dispatcherWrapper;
+        private TView _view;
+
+        protected ViewModelDispatcherBase(IDispatcherWrapper dispatcherWrapper)
+        {
+            _dispatcherWrapper = dispatcherWrapper;
+        }
+
+        public TView View
+        {
+            get { return _view; }
+            set
+            {
+                var oldElement = _view as IFrameworkElement;
+                if (oldElement != null)
+                    oldElement.Loaded -= OnViewLoaded;
+
+                _view = value;
+
+                var newElement = _view as IFrameworkElement;
+                if (newElement != null)
+                    newElement.Loaded += OnViewLoaded;
+            }
+        }
+
+        protected virtual void OnViewLoaded(object sender, RoutedEventArgs e)
+        {
+        }
+
+        protected void SafeDispatch(Action action)
+        {
+            _dispatcherWrapper.SafeDispatch(action);
+        }
+
+        /// <summary>
+        /// Queues the action on the UI dispatcher when the view exists.
+        /// </summary>
+        protected void CheckAndBeginViewAction(TView view, Action action)
+        {
+            if (view == null)
+                return;
+
+            _dispatcherWrapper.SafeDispatch(action, true);
+        }
+
+        protected override void OnDispose()
+        {
+            View = null;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Globalization;
+
+namespace WelroLio.Core.Utility
+{
+    public interface ICultureUtility
+    {
+        CultureInfo CurrentThreadCulture { get; }
+
+        /// <summary>
+        /// The two-letter language of the current UI culture, e.g. "en".
+        /// </summary>
+        string CurrentCultureAbbreviation { get; }
+    }
+}

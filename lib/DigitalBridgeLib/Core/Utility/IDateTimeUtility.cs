@@ -1,0 +1,9 @@
+using System;
+
+namespace WelroLio.Core.Utility
+{
+    public interface IDateTimeUtility
+    {
+        DateTime Now { get; }
+    }
+}

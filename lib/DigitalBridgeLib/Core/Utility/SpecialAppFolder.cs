@@ -1,0 +1,7 @@
+namespace WelroLio.Core.Utility
+{
+    public enum SpecialAppFolder
+    {
+        Documents
+    }
+}
