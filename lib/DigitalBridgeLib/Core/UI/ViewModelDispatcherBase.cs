@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using WelroLio.Core.Config;
+using WelroLio.Core.StateTrackers;
 
 namespace WelroLio.Core.UI
 {

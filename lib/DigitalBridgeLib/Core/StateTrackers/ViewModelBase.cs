@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Linq;
 using WelroLio.Core.Utility;
 
-namespace WelroLio.Core.UI
+namespace WelroLio.Core.StateTrackers
 {
     public abstract class ViewModelBase : DisposableBase, INotifyPropertyChanged
     {
