@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using WelroLio.Capsure.Core.Sync;
 using WelroLio.Capsure.SyncWebService;
+using WelroLio.Core.Config;
 using WelroLio.Core.Utility;
 using XRite.DeviceServices;
 using log4net;

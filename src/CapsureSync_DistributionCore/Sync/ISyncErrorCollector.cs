@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using WelroLio.Capsure.Core.Properties;
+using WelroLio.Capsure.Properties;
 using log4net;
 
 namespace WelroLio.Capsure.Core.Sync

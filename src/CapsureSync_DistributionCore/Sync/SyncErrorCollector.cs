@@ -1,6 +1,6 @@
 using System.ServiceModel;
 using log4net;
-using WelroLio.Capsure.Core.Properties;
+using WelroLio.Capsure.Properties;
 
 namespace WelroLio.Capsure.Core.Sync
 {

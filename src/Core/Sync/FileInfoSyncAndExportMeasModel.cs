@@ -115,7 +115,7 @@ namespace WelroLio.Capsure.Core.Sync
 
         protected override void EndSync()
         {
-            LastSyncResult = _syncErrorCollector.HasErrors ? SyncResults.SyncFailed : SyncResults.Success;
+            LastSyncResult = _syncErrorCollector.HasErrors ? SyncResults.FinishedWithError : SyncResults.FinishedWithSuccess;
 
             if (IsLogInfoEnabled)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using log4net;
 using WelroLio.Capsure.Core.Device;
-using WelroLio.Capsure.Core.Helpers;
 using WelroLio.Capsure.Core.Network;
 using WelroLio.Capsure.Core.Utility;
 using WelroLio.Capsure.Core.WebService;
@@ -293,7 +292,7 @@ namespace WelroLio.Capsure.Core.Sync
 
 		protected override void EndSync()
 		{
-			LastSyncResult = _syncErrorCollector.HasErrors ? SyncResults.CompletedWarnings : SyncResults.CompletedSuccess;
+			LastSyncResult = _syncErrorCollector.HasErrors ? SyncResults.FinishedWithError : SyncResults.FinishedWithSuccess;
 
 			if (IsLogInfoEnabled)
 			{

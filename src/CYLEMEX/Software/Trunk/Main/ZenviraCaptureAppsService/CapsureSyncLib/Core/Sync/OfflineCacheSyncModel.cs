@@ -225,7 +225,7 @@ namespace WelroLio.Capsure.Core.Sync
 
         private void SetStatusAndEndSync()
         {
-            LastSyncResult = _syncErrorCollector.HasErrors ? SyncResults.Failure : SyncResults.Success;
+            LastSyncResult = _syncErrorCollector.HasErrors ? SyncResults.FinishedWithError : SyncResults.FinishedWithSuccess;
             EndSync();
         }
 

@@ -1,8 +1,7 @@
 using System.Globalization;
 using System.Threading;
-using WelroLio.Core.Config;
 
-namespace WelroLio.Core.Utility
+namespace WelroLio.Core.Config
 {
     [InjectedSingleton]
     public class CultureUtility : ICultureUtility

@@ -1,7 +1,6 @@
 using System.Reflection;
-using WelroLio.Core.Config;
 
-namespace WelroLio.Core.UI
+namespace WelroLio.Core.Config
 {
     /// <summary>
     /// App-wide facts: its title is the product name of the program that started.

@@ -1,4 +1,4 @@
-namespace WelroLio.Core.Config
+namespace WelroLio.Core.UI
 {
     /// <summary>
     /// A view model that is handed the view it serves when that view is created.

@@ -1,4 +1,4 @@
-namespace WelroLio.Core.UI
+namespace WelroLio.Core.Config
 {
     public interface IAppLevelModel : IAppLevelModelBase
     {

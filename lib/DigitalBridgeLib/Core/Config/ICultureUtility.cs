@@ -1,6 +1,6 @@
 using System.Globalization;
 
-namespace WelroLio.Core.Utility
+namespace WelroLio.Core.Config
 {
     public interface ICultureUtility
     {
