@@ -38,7 +38,7 @@ namespace WelroLio.Capsure.Core.Network
         /// <param name="canShowPrompt">True to include a message box that informs the user that a particular online request failed.</param>
         /// <param name="continueAction">Optional code to run if the app is online or the user chose to retry an online operation.</param>
         /// <param name="stayOfflineAction">Optional code to run only if the app determined it should retain an offline state.</param>
-        void CheckOfflineModeForFeature(OfflineModeFeatures feature, bool canShowPrompt, Action continueAction, Action stayOfflineAction);
+        void CheckOfflineModeForFeature(OfflineModeFeatures feature, bool canShowPrompt, Action continueAction, Action stayOfflineAction = null);
     }
 
     /// <summary>
