@@ -151,7 +151,7 @@ namespace WelroLio.Capsure.Core.Utility
 
         public bool WriteEmbeddedResourceInSpecialSyncAppFolder(string resourcePath, SpecialSyncAppFolders specialAppFolder, string fileName)
         {
-            string outputFilePath = GetSpecialSyncAppFolder(specialAppFolder) + "\\" + fileName;
+            string outputFilePath = GetFileInSpecialSyncAppFolder(specialAppFolder, fileName);
             return _resourceWriter.WriteEmbeddedResourceToDisk(resourcePath, outputFilePath);
         }
 

@@ -1,0 +1,22 @@
+namespace WelroLio.Core.Device
+{
+    /// <summary>
+    /// The identity of a device.
+    /// </summary>
+    public interface IDeviceInfo
+    {
+        /// <summary>The device's chip ID.</summary>
+        string DeviceId { get; }
+
+        /// <summary>The name XRD knows the device by (IXRDeviceCommandWrapper.DeviceNameOfResponse).</summary>
+        string Name { get; }
+
+        string SerialNumber { get; }
+
+        string ModelNumber { get; }
+
+        string FirmwareVersionDescription { get; }
+
+        DeviceBranding Branding { get; }
+    }
+}
