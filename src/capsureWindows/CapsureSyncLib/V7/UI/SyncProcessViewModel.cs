@@ -12,7 +12,6 @@ using WelroLio.Capsure.Core.WebService;
 using WelroLio.Capsure.Properties;
 using WelroLio.Core.Config;
 using WelroLio.Core.ImportExport;
-using WelroLio.Core.Models;
 using WelroLio.Core.StateTrackers;
 using WelroLio.Core.UI;
 using WelroLio.UI.Command;

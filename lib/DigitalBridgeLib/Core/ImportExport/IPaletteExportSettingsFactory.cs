@@ -1,0 +1,7 @@
+namespace WelroLio.Core.ImportExport
+{
+    public interface IPaletteExportSettingsFactory
+    {
+        PaletteExportSettings CreateExportMeasurements(bool canExportSpectralMeasurementMatches);
+    }
+}
