@@ -385,7 +385,7 @@ namespace WelroLio.Capsure.Core.WebService
         private void EndCloseDeviceSession(IAsyncResult ar)
         {
             // Get delegate that was pushed (if any), corresponding to the specified async result.
-            var finishAction = _delegateHolder.PopDelegate(ar);
+            var finishAction = (Action<Boolean>)_delegateHolder.PopDelegate(ar);
 
             // Try end close session request.
             DeviceSession deviceSession;

@@ -1,0 +1,22 @@
+using System;
+
+namespace WelroLio.Core.Compression
+{
+    /// <summary>
+    /// Writes a folder to a zip archive and reads it back, in the background.
+    /// </summary>
+    public interface IFolderCompressor
+    {
+        /// <summary>
+        /// Archives the folder (as the archive's top-level folder) after <paramref name="archiveProcessor"/> has pruned it,
+        /// then calls <paramref name="finishAction"/>.
+        /// </summary>
+        void BeginCompress(string folderPath, string archiveFilePath, IFolderArchiveProcessor archiveProcessor, Action finishAction);
+
+        /// <summary>
+        /// Extracts the archive into the folder, replacing files of the same name, then calls
+        /// <paramref name="finishAction"/> with whether it succeeded.
+        /// </summary>
+        void BeginDecompress(string archiveFilePath, string destinationFolderPath, Action<bool> finishAction);
+    }
+}
