@@ -1,10 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace WelroLio.Core.Utility
 {
     public class DelegateHolder<TKey, TData> : IDelegateHolder<TKey, TData>
     {
+        /// <summary>
+        /// How long a pop waits for its key: a request may end before its caller has pushed the delegate for it.
+        /// </summary>
+        private const int PushWaitTimeoutMs = 5000;
+
         private readonly object _lockObject = new object();
         private readonly Dictionary<TKey, KeyValuePair<Delegate, TData>> _delegates = new Dictionary<TKey, KeyValuePair<Delegate, TData>>();
 
@@ -18,6 +24,7 @@ namespace WelroLio.Core.Utility
             lock (_lockObject)
             {
                 _delegates[key] = new KeyValuePair<Delegate, TData>(del, data);
+                Monitor.PulseAll(_lockObject);
             }
         }
 
@@ -34,8 +41,17 @@ namespace WelroLio.Core.Utility
             lock (_lockObject)
             {
                 KeyValuePair<Delegate, TData> entry;
-                if (_delegates.TryGetValue(key, out entry))
-                    _delegates.Remove(key);
+                var waitUntil = DateTime.UtcNow.AddMilliseconds(PushWaitTimeoutMs);
+                while (!_delegates.TryGetValue(key, out entry))
+                {
+                    var remaining = waitUntil - DateTime.UtcNow;
+                    if (remaining <= TimeSpan.Zero)
+                        break;
+
+                    Monitor.Wait(_lockObject, remaining);
+                }
+
+                _delegates.Remove(key);
 
                 del = entry.Key as T;
                 data = entry.Value;

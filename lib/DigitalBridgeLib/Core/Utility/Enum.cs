@@ -13,5 +13,10 @@ namespace WelroLio.Core.Utility
         {
             return Enum.GetValues(typeof(T)).Cast<T>();
         }
+
+        public static T Parse(string value)
+        {
+            return (T)Enum.Parse(typeof(T), value);
+        }
     }
 }
