@@ -1,5 +1,7 @@
 using System;
 using System.Windows;
+using System.Windows.Input;
+using log4net;
 using WelroLio.Core.Config;
 using WelroLio.Core.StateTrackers;
 
@@ -10,12 +12,17 @@ namespace WelroLio.Core.UI
     /// </summary>
     public abstract class ViewModelDispatcherBase<TView> : ViewModelBase, IViewInjectedViewModel<TView> where TView : class
     {
+        protected readonly ILog Log;
+        protected readonly bool IsLogDebugEnabled;
+
         private readonly IDispatcherWrapper _dispatcherWrapper;
         private TView _view;
 
         protected ViewModelDispatcherBase(IDispatcherWrapper dispatcherWrapper)
         {
             _dispatcherWrapper = dispatcherWrapper;
+            Log = LogManager.GetLogger(GetType());
+            IsLogDebugEnabled = Log.IsDebugEnabled;
         }
 
         public TView View
@@ -53,6 +60,14 @@ namespace WelroLio.Core.UI
                 return;
 
             _dispatcherWrapper.SafeDispatch(action, true);
+        }
+
+        /// <summary>
+        /// Has WPF check again whether the bound commands can execute (on the UI thread, where it must happen).
+        /// </summary>
+        protected void ForceCommandCanExecuteCheck()
+        {
+            _dispatcherWrapper.SafeDispatch(CommandManager.InvalidateRequerySuggested, true);
         }
 
         protected override void OnDispose()

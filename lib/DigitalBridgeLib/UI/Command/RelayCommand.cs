@@ -8,7 +8,7 @@ namespace WelroLio.UI.Command
     /// </summary>
     public class RelayCommand : ICommand
     {
-        private readonly Action _execute;
+        private readonly Action<object> _execute;
         private readonly Func<bool> _canExecute;
 
         public RelayCommand(Action execute) : this(execute, null)
@@ -20,8 +20,19 @@ namespace WelroLio.UI.Command
             if (execute == null)
                 throw new ArgumentNullException("execute");
 
-            _execute = execute;
+            _execute = parameter => execute();
             _canExecute = canExecute;
+        }
+
+        /// <summary>
+        /// A command whose action takes the command parameter.
+        /// </summary>
+        public RelayCommand(Action<object> execute)
+        {
+            if (execute == null)
+                throw new ArgumentNullException("execute");
+
+            _execute = execute;
         }
 
         /// <summary>
@@ -40,7 +51,7 @@ namespace WelroLio.UI.Command
 
         public void Execute(object parameter)
         {
-            _execute();
+            _execute(parameter);
         }
     }
 }

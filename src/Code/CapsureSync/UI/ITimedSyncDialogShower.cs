@@ -7,7 +7,7 @@ namespace WelroLio.Capsure.UI
 	{
 		bool? ShowTopMostYesNoDialog(string caption, string text, MessageBoxImage icon);
 		bool ShowTopMostMessageDialog(string caption, string text, MessageBoxImage icon);
-		FileSaveDialogResult ShowTopMostFileSaveDialog(string dialogTitle, string fileFilter, string defaultFileName, int defaultFilterIndex);
+		FileSaveDialogResult ShowTopMostFileSaveDialog(string dialogTitle, string fileFilter, string defaultFileName, int defaultFilterIndex = 0);
 		string[] ShowTopMostFileOpenDialog(string dialogTitle, string fileFilter, bool allowMultiSelect, int defaultFilterIndex);
 	}
 }

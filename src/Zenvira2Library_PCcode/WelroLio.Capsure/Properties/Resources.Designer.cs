@@ -545,6 +545,12 @@ namespace WelroLio.Capsure.Properties {
             }
         }
         
+        public static string SyncSettingsViewModel_Title {
+            get {
+                return ResourceManager.GetString("SyncSettingsViewModel_Title", resourceCulture);
+            }
+        }
+        
         public static string SyncStatusBuilder_NeverSynchedStatus {
             get {
                 return ResourceManager.GetString("SyncStatusBuilder_NeverSynchedStatus", resourceCulture);

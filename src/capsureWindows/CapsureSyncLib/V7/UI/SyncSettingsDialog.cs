@@ -14,6 +14,7 @@ namespace WelroLio.Capsure.UI
         public SyncSettingsDialog()
         {
             InitializeComponent();
+            ViewInjector.InjectViewModelReference<ISyncSettingsView>(this);
         }
     }
 }

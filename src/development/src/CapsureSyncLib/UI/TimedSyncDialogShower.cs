@@ -167,7 +167,7 @@ namespace WelroLio.Capsure.UI
         /// <param name="defaultFileName">The default file name, or an empty string for none.</param>
         /// <param name="defaultFilterIndex">The zero-based index number of the item to be preselected in the file type dropdown.</param>
         /// <returns>A new FileSaveDialogResult instance, whose IsResultOK will indicate success of the file-save dialog.</returns>
-        public FileSaveDialogResult ShowTopMostFileSaveDialog(string dialogTitle, string fileFilter, string defaultFileName, int defaultFilterIndex)
+        public FileSaveDialogResult ShowTopMostFileSaveDialog(string dialogTitle, string fileFilter, string defaultFileName, int defaultFilterIndex = 0)
         {
             return ShowDialog(dialogTitle, fullDialogTitle =>
                                                {

@@ -1,0 +1,8 @@
+using WelroLio.UI.Dialogs;
+
+namespace WelroLio.Capsure.UI
+{
+    public interface ISyncSettingsView : IHidableWindow
+    {
+    }
+}
