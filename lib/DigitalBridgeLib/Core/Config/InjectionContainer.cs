@@ -163,7 +163,15 @@ namespace WelroLio.Core.Config
 
         private static bool Implements(Type candidate, Type type)
         {
-            return !candidate.IsGenericTypeDefinition && type.IsAssignableFrom(candidate);
+            try
+            {
+                return !candidate.IsGenericTypeDefinition && type.IsAssignableFrom(candidate);
+            }
+            catch (TypeLoadException)
+            {
+                // A class whose fields need assemblies this platform lacks (WPF under Mono) serves no one here.
+                return false;
+            }
         }
 
         /// <summary>
