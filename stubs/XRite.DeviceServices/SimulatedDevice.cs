@@ -134,6 +134,11 @@ namespace XRite.DeviceServices
             get { lock (_stateLock) return _state.DeviceId; }
         }
 
+        public string ChipId
+        {
+            get { lock (_stateLock) return _state.ChipId; }
+        }
+
         public string SerialNumber
         {
             get { lock (_stateLock) return _state.SerialNumber; }

@@ -15,6 +15,8 @@ namespace XRite.DeviceServices
 
         /// <summary>Chip ID, e.g. "ab-0123456789ab".</summary>
         public string DeviceId;
+        /// <summary>Chip ID as the device reports it, 16 characters, e.g. "AB0123456789ABCD".</summary>
+        public string ChipId;
         public string SerialNumber;
         public string ModelNumber = "CAPSURE";
         public string FirmwareVersion;

@@ -131,7 +131,7 @@ namespace WelroLio.Capsure.Core.Sync
             IEnumerable<FileInfoItem> nextSyncActionItems =
                 syncAvailableFiles
                     .Where(syncAvailableFile =>
-                           syncAvailableFile.NextSyncAction != NextSyncActions.NoAction &&
+                           syncAvailableFile.NextSyncAction != FileSyncActions.NoAction &&
                            (nextSyncActionGroup == FileSyncActionGroups.Any ||
                             syncAvailableFile.NextSyncActionGroup == nextSyncActionGroup));
 

@@ -19,6 +19,7 @@ namespace WelroLio.Core.Config
         private static readonly object LockObject = new object();
         private static readonly Dictionary<Type, object> Singletons = new Dictionary<Type, object>();
         private static readonly Dictionary<Type, Type> ResolvedTypes = new Dictionary<Type, Type>();
+        private static readonly HashSet<Type> UnloadableTypes = new HashSet<Type>();
         private static List<Type> _appTypes;
 
         public static T GetInstance<T>()
@@ -82,6 +83,24 @@ namespace WelroLio.Core.Config
             return Create(GetImplementationType(type), chain, arg);
         }
 
+        /// <summary>
+        /// Resolves a constructor parameter. Where the platform lacks WPF (Mono), a class that needs it cannot be created:
+        /// its consumers get none, so that everything that needs no window still runs.
+        /// </summary>
+        private static object ResolveParameter(Type type, Stack<Type> chain)
+        {
+            try
+            {
+                return Resolve(type, chain, null);
+            }
+            catch (TypeLoadException ex)
+            {
+                if (UnloadableTypes.Add(type))
+                    Log.WarnFormat("{0} cannot be created on this platform ({1}); {2} gets none.", type.Name, ex.Message, chain.Peek().Name);
+                return null;
+            }
+        }
+
         private static object Create(Type concreteType, Stack<Type> chain, KeyValuePair<Type, object>? arg)
         {
             bool isSingleton = arg == null && Attribute.IsDefined(concreteType, typeof(InjectedSingletonAttribute));
@@ -102,8 +121,12 @@ namespace WelroLio.Core.Config
             try
             {
                 var parameters = constructor.GetParameters().Select(p =>
-                    arg != null && p.ParameterType.IsAssignableFrom(arg.Value.Key) ? arg.Value.Value : Resolve(p.ParameterType, chain, null)).ToArray();
+                    arg != null && p.ParameterType.IsAssignableFrom(arg.Value.Key) ? arg.Value.Value : ResolveParameter(p.ParameterType, chain)).ToArray();
                 instance = constructor.Invoke(parameters);
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException is TypeLoadException)
+            {
+                throw ex.InnerException;
             }
             catch (TargetInvocationException ex)
             {
@@ -123,6 +146,8 @@ namespace WelroLio.Core.Config
         private static Type GetImplementationType(Type type)
         {
             var concreteType = FindImplementationType(type);
+            if (concreteType == null && UnloadableTypes.Contains(type))
+                throw new TypeLoadException(string.Format("The class that implements {0} needs assemblies this platform lacks.", type.FullName));
             if (concreteType == null)
                 throw new InvalidOperationException(string.Format("No class implements {0}.", type.FullName));
 
@@ -170,6 +195,8 @@ namespace WelroLio.Core.Config
             catch (TypeLoadException)
             {
                 // A class whose fields need assemblies this platform lacks (WPF under Mono) serves no one here.
+                if (candidate.GetInterfaces().Contains(type))
+                    UnloadableTypes.Add(type);
                 return false;
             }
         }

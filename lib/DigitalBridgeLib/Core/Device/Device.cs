@@ -27,6 +27,16 @@ namespace WelroLio.Core.Device
             get { return XRDevice.Name; }
         }
 
+        public string ChipId
+        {
+            get { return XRDevice.ChipId; }
+        }
+
+        public string DisplayName
+        {
+            get { return XRDevice.ModelNumber; }
+        }
+
         public string SerialNumber
         {
             get { return XRDevice.SerialNumber; }

@@ -11,6 +11,12 @@ namespace WelroLio.Core.Device
         /// <summary>The name XRD knows the device by (IXRDeviceCommandWrapper.DeviceNameOfResponse).</summary>
         string Name { get; }
 
+        /// <summary>The chip ID as the device reports it.</summary>
+        string ChipId { get; }
+
+        /// <summary>The device's product name, for messages.</summary>
+        string DisplayName { get; }
+
         string SerialNumber { get; }
 
         string ModelNumber { get; }

@@ -1,5 +1,3 @@
-using System.Windows;
-
 namespace WelroLio.Core.UI
 {
     /// <summary>
@@ -8,7 +6,5 @@ namespace WelroLio.Core.UI
     public interface IFrameworkElement
     {
         object DataContext { get; set; }
-
-        event RoutedEventHandler Loaded;
     }
 }

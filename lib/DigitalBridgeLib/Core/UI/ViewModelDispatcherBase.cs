@@ -30,13 +30,13 @@ namespace WelroLio.Core.UI
             get { return _view; }
             set
             {
-                var oldElement = _view as IFrameworkElement;
+                var oldElement = _view as FrameworkElement;
                 if (oldElement != null)
                     oldElement.Loaded -= OnViewLoaded;
 
                 _view = value;
 
-                var newElement = _view as IFrameworkElement;
+                var newElement = _view as FrameworkElement;
                 if (newElement != null)
                     newElement.Loaded += OnViewLoaded;
             }

@@ -44,7 +44,7 @@ namespace WelroLio.Capsure.Core.Sync
 
             foreach (var fileType in Enum<FileTypes>.GetValues())
             {
-                if (fileType != FileTypes.Unknown)
+                if (fileType != FileTypes.Any)
                 {
                     LoadLocalCachedFiles(fileType, fileList);
                 }
