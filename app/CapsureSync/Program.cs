@@ -13,6 +13,7 @@ using WelroLio.Capsure.Core.Network;
 using WelroLio.Capsure.UI;
 using WelroLio.Core.Config;
 using WelroLio.Core.Device;
+using WelroLio.Core.UI;
 
 namespace WelroLio.Capsure
 {
@@ -40,9 +41,6 @@ namespace WelroLio.Capsure
 
             Log.InfoFormat("CAPSURE Sync started (launch action [{0}]).", launchAction);
 
-            var dispatcher = Dispatcher.CurrentDispatcher;
-            dispatcher.UnhandledException += OnDispatcherUnhandledException;
-
             if (launchAction != null)
                 protocolHandler.HandleNewInstanceStarted(launchAction.Value);
 
@@ -53,7 +51,7 @@ namespace WelroLio.Capsure
             if (syncProcessViewModel.WasSettingsViewRequestedByStartupArg)
             {
                 var syncDialogShower = InjectionContainer.GetInstance<ISyncDialogShower>();
-                dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(syncDialogShower.ShowSettingsView));
+                InjectionContainer.GetInstance<IDispatcherWrapper>().SafeDispatch(syncDialogShower.ShowSettingsView, true);
             }
 
             InjectionContainer.GetInstance<IDeviceCenter>().Start();
@@ -148,12 +146,6 @@ namespace WelroLio.Capsure
                     }
                 }
             }
-        }
-
-        private static void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
-        {
-            Log.Error("Unhandled error on the UI dispatcher.", e.Exception);
-            e.Handled = true;
         }
     }
 }

@@ -9,6 +9,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace XRite.DeviceServices
@@ -44,6 +45,8 @@ namespace XRite.DeviceServices
         private readonly object _commandLock = new object();
         private readonly SimulatedDeviceState _state;
         private Task _lastCommand = Task.FromResult(0);
+        private readonly ManualResetEventSlim _rebooted = new ManualResetEventSlim(true);
+        private volatile bool _isRebooting;
 
         #endregion
 
@@ -186,17 +189,39 @@ namespace XRite.DeviceServices
         /// </summary>
         public bool SendCommand(IXRDeviceCommandWrapper command, int timeoutMs, Action<IXRDeviceCommandResponseWrapper> completed)
         {
-            if (!IsConnected)
+            if (!IsConnected && !_isRebooting)
                 return false;
 
             var ownCommand = new XRDeviceCommandWrapper(command.Pointer, false) { DeviceNameOfResponse = Name };
             lock (_commandLock)
-                _lastCommand = _lastCommand.ContinueWith(t => completed(Run(ownCommand, timeoutMs)));
+                _lastCommand = _lastCommand.ContinueWith(t =>
+                {
+                    completed(Run(ownCommand, timeoutMs));
+                    if (ownCommand.Name == "Reboot")
+                        BeginReboot();
+                });
             return true;
+        }
+
+        /// <summary>
+        /// Once its answer to Reboot is out, the device leaves and comes back; commands sent meanwhile wait for it.
+        /// </summary>
+        private void BeginReboot()
+        {
+            _rebooted.Reset();
+            _isRebooting = true;
+            ChangeConnection(this, false);
+            Task.Delay(RebootMilliseconds).ContinueWith(t =>
+            {
+                _isRebooting = false;
+                ChangeConnection(this, true);
+                _rebooted.Set();
+            });
         }
 
         private IXRDeviceCommandResponseWrapper Run(XRDeviceCommandWrapper command, int timeoutMs)
         {
+            _rebooted.Wait();
             if (!IsConnected)
             {
                 command.Dispose();
@@ -251,8 +276,6 @@ namespace XRite.DeviceServices
                 case "SetClock":
                     return SetClock(command);
                 case "Reboot":
-                    ChangeConnection(this, false);
-                    Task.Delay(RebootMilliseconds).ContinueWith(t => ChangeConnection(this, true));
                     return Answer(command, XRDeviceCommandResponseWrapper.SuccessCode);
                 case "HiddenClean":
                     foreach (var file in _state.Files)

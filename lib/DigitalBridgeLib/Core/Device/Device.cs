@@ -54,10 +54,10 @@ namespace WelroLio.Core.Device
 
         public DeviceBranding Branding { get; private set; }
 
-        public bool IsAvailableToApplication
-        {
-            get { return XRDevice.IsConnected; }
-        }
+        /// <summary>
+        /// Whether the device is there as the app has heard so far (set by the device center on the UI dispatcher).
+        /// </summary>
+        public bool IsAvailableToApplication { get; internal set; }
 
         public bool IsCalibrating
         {

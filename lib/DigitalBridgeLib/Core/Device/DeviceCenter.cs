@@ -87,13 +87,14 @@ namespace WelroLio.Core.Device
                 case XRDeviceCenterDeviceChangeType.DeviceAdded:
                     if (device != null)
                         return;
-                    device = new Device(xrDevice);
+                    device = new Device(xrDevice) { IsAvailableToApplication = true };
                     _devices.Add(device);
                     break;
                 case XRDeviceCenterDeviceChangeType.DeviceRemoved:
                     if (device == null)
                         return;
                     _devices.Remove(device);
+                    device.IsAvailableToApplication = false;
                     break;
                 default:
                     if (device == null)

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Threading;
 using WelroLio.Core.Config;
+using WelroLio.Core.Utility;
 
 namespace WelroLio.Core.UI
 {
@@ -13,6 +14,7 @@ namespace WelroLio.Core.UI
         public DispatcherWrapper()
         {
             Dispatcher = Dispatcher.CurrentDispatcher;
+            DelegateHelper.UiDispatcher = Dispatcher;
         }
 
         public Dispatcher Dispatcher { get; private set; }

@@ -4,6 +4,7 @@ using System.Net;
 using System.Reflection;
 using System.Threading;
 using log4net;
+using WelroLio.Core.UI;
 
 namespace WelroLio.Core.Web
 {
@@ -13,8 +14,14 @@ namespace WelroLio.Core.Web
 
         private const int BufferSize = 64 * 1024;
 
-        public WebFileDownloader()
+        private readonly IDispatcherWrapper _dispatcherWrapper;
+
+        /// <summary>
+        /// Downloads on a worker thread and raises its events on the UI dispatcher, where the download was begun.
+        /// </summary>
+        public WebFileDownloader(IDispatcherWrapper dispatcherWrapper)
         {
+            _dispatcherWrapper = dispatcherWrapper;
             BufferReadTimeoutMs = 5000;
         }
 
@@ -59,20 +66,26 @@ namespace WelroLio.Core.Web
                 error = exc;
             }
 
-            var completed = WebFileDownloadCompleted;
-            if (completed != null)
+            _dispatcherWrapper.SafeDispatch(() =>
             {
-                completed(this, new WebFileDownloadCompletedEventArgs(bytes, error, userState));
-            }
+                var completed = WebFileDownloadCompleted;
+                if (completed != null)
+                {
+                    completed(this, new WebFileDownloadCompletedEventArgs(bytes, error, userState));
+                }
+            }, true);
         }
 
         private void OnProgress(WebFileDownloadProgressEventArgs e)
         {
-            var progress = WebFileDownloadProgress;
-            if (progress != null)
+            _dispatcherWrapper.SafeDispatch(() =>
             {
-                progress(this, e);
-            }
+                var progress = WebFileDownloadProgress;
+                if (progress != null)
+                {
+                    progress(this, e);
+                }
+            }, true);
         }
     }
 }

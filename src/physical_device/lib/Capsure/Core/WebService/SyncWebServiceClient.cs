@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Remoting.Messaging;
 using System.ServiceModel;
 using log4net;
 using WelroLio.Core.Config;
@@ -23,6 +24,7 @@ namespace WelroLio.Capsure.Core.WebService
         public SyncWebServiceClient(SyncSvcSoapClient syncSvcClientImpl)
         {
             _syncSvcClientImpl = syncSvcClientImpl;
+            _syncSvcClientImpl.Open();
         }
 
         /// <summary>
@@ -58,7 +60,7 @@ namespace WelroLio.Capsure.Core.WebService
                                                           int securityType, string language,
                                                           AsyncCallback callback, object asyncState)
         {
-            return _syncSvcClientImpl.BeginOpenDeviceSession(deviceID, // Message.query-deviceID
+            return new Func<string, string, int, string, DeviceSession>(OpenDeviceSession).BeginInvoke(deviceID, // Message.query-deviceID
                                                                        securityKey, // Message.query-securitykey
                                                                        securityType, // Message.query-securitytype
                                                                        language, callback, asyncState); // Message.query-language 
@@ -69,7 +71,7 @@ namespace WelroLio.Capsure.Core.WebService
         /// </summary>
         public DeviceSession EndOpenDeviceSession(IAsyncResult result)
         {
-            return _syncSvcClientImpl.EndOpenDeviceSession(result);
+            return ((Func<string, string, int, string, DeviceSession>)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
         }
 
         public DeviceSession CloseDeviceSession(string sessionID)
@@ -86,7 +88,7 @@ namespace WelroLio.Capsure.Core.WebService
         /// <returns>the IAsyncResult async method response info</returns>
         public IAsyncResult BeginCloseDeviceSession(string sessionID, AsyncCallback callback, object asyncState)
         {
-            return _syncSvcClientImpl.BeginCloseDeviceSession(sessionID, callback, asyncState);
+            return new Func<string, DeviceSession>(CloseDeviceSession).BeginInvoke(sessionID, callback, asyncState);
         }
 
         /// <summary>
@@ -94,7 +96,7 @@ namespace WelroLio.Capsure.Core.WebService
         /// </summary>
         public DeviceSession EndCloseDeviceSession(IAsyncResult result)
         {
-            return _syncSvcClientImpl.EndCloseDeviceSession(result);
+            return ((Func<string, DeviceSession>)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
         }
 
         public AvailableFiles GetAvailableFiles(string SessionID, FileTypes FileType)
@@ -113,7 +115,7 @@ namespace WelroLio.Capsure.Core.WebService
         public IAsyncResult BeginGetAvailableFiles(string SessionID, FileTypes FileType,
                                                           AsyncCallback callback, object asyncState)
         {
-            return _syncSvcClientImpl.BeginGetAvailableFiles(SessionID, FileType, callback, asyncState);
+            return new Func<string, FileTypes, AvailableFiles>(GetAvailableFiles).BeginInvoke(SessionID, FileType, callback, asyncState);
         }
 
         /// <summary>
@@ -121,7 +123,7 @@ namespace WelroLio.Capsure.Core.WebService
         /// </summary>
         public AvailableFiles EndGetAvailableFiles(IAsyncResult result)
         {
-            return _syncSvcClientImpl.EndGetAvailableFiles(result);
+            return ((Func<string, FileTypes, AvailableFiles>)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
         }
 
         public bool IsDeviceRegistered(string deviceID)
@@ -138,7 +140,7 @@ namespace WelroLio.Capsure.Core.WebService
         /// <returns>the IAsyncResult async method response info</returns>
         public IAsyncResult BeginIsDeviceRegistered(string deviceID, AsyncCallback callback, object asyncState)
         {
-            return _syncSvcClientImpl.BeginIsDeviceRegistered(deviceID, callback, asyncState);
+            return new Func<string, bool>(IsDeviceRegistered).BeginInvoke(deviceID, callback, asyncState);
         }
 
         /// <summary>
@@ -146,7 +148,7 @@ namespace WelroLio.Capsure.Core.WebService
         /// </summary>
         public bool EndIsDeviceRegistered(IAsyncResult result)
         {
-            return _syncSvcClientImpl.EndIsDeviceRegistered(result);
+            return ((Func<string, bool>)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
         }
 
 
