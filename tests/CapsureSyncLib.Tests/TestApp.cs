@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using System.Windows.Threading;
 using WelroLio.Core.Config;
+using WelroLio.Core.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,13 +12,14 @@ namespace WelroLio.Capsure.Tests
 {
     /// <summary>
     /// The app as the program joins it: a fresh container, its objects created and run on a UI dispatcher thread of
-    /// their own, and an empty app folder under the tests' home (test.runsettings).
+    /// their own (a frame of its own: Mono's Dispatcher.Run serves one thread a process), and an empty app folder under the tests' home (test.runsettings).
     /// </summary>
     internal sealed class TestApp : IDisposable
     {
         public static readonly string AppFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "CAPSURE Sync");
 
         private readonly Dispatcher _dispatcher;
+        private readonly DispatcherFrame _frame = new DispatcherFrame();
 
         public TestApp()
         {
@@ -31,7 +33,7 @@ namespace WelroLio.Capsure.Tests
             {
                 dispatcher = Dispatcher.CurrentDispatcher;
                 started.Set();
-                Dispatcher.Run();
+                Dispatcher.PushFrame(_frame);
             }) { IsBackground = true };
             thread.Start();
             started.WaitOne();
@@ -45,12 +47,14 @@ namespace WelroLio.Capsure.Tests
 
         public T Run<T>(Func<T> func)
         {
-            return (T)_dispatcher.Invoke(DispatcherPriority.Normal, func);
+            var result = default(T);
+            _dispatcher.InvokeAndWait(() => result = func());
+            return result;
         }
 
         public void Run(Action action)
         {
-            _dispatcher.Invoke(DispatcherPriority.Normal, action);
+            _dispatcher.InvokeAndWait(action);
         }
 
         /// <summary>
@@ -66,7 +70,7 @@ namespace WelroLio.Capsure.Tests
         public void Dispose()
         {
             Run(InjectionContainer.Reset);
-            _dispatcher.InvokeShutdown();
+            Run(() => _frame.Continue = false);
         }
     }
 }

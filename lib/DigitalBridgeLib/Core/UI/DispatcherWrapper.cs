@@ -34,7 +34,9 @@ namespace WelroLio.Core.UI
             if (Dispatcher.CheckAccess())
                 return func();
 
-            return (T)Dispatcher.Invoke(DispatcherPriority.Normal, func);
+            var result = default(T);
+            Dispatcher.InvokeAndWait(() => result = func());
+            return result;
         }
     }
 }
