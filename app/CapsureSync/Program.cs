@@ -69,7 +69,7 @@ namespace WelroLio.Capsure
             consoleAppender.ActivateOptions();
 
             var logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "CAPSURE Sync");
-            var fileAppender = new FileAppender { Layout = layout, File = Path.Combine(logFolder, "CapsureSync.log"), AppendToFile = true };
+            var fileAppender = new FileAppender { Layout = layout, File = Path.Combine(logFolder, "CapsureSync.log"), AppendToFile = true, LockingModel = new FileAppender.MinimalLock() };
             fileAppender.ActivateOptions();
 
             var hierarchy = (Hierarchy)LogManager.GetRepository(Assembly.GetExecutingAssembly());
