@@ -21,7 +21,7 @@ namespace WelroLio.Capsure.Tests
             {
                 try
                 {
-                    WaitFor(() => Read(firstOutput).Contains("CAPSURE Sync started"));
+                    WaitFor(() => Read(firstOutput).Contains("CAPSURE Sync started"), firstOutput);
 
                     var secondOutput = new StringBuilder();
                     using (var second = StartProgram(home, "x-capsure-sync:sync", secondOutput))
@@ -30,7 +30,7 @@ namespace WelroLio.Capsure.Tests
                         Assert.Equal(0, second.ExitCode);
                     }
 
-                    WaitFor(() => Read(firstOutput).Contains("Another start handed over the launch action [Sync]"));
+                    WaitFor(() => Read(firstOutput).Contains("Another start handed over the launch action [Sync]"), firstOutput);
                     Assert.False(first.HasExited);
                 }
                 finally
@@ -80,12 +80,12 @@ namespace WelroLio.Capsure.Tests
                 return output.ToString();
         }
 
-        private static void WaitFor(Func<bool> condition)
+        private static void WaitFor(Func<bool> condition, StringBuilder output)
         {
             var waitUntil = DateTime.UtcNow.AddSeconds(60);
             while (!condition())
             {
-                Assert.True(DateTime.UtcNow < waitUntil, "Timed out waiting.");
+                Assert.True(DateTime.UtcNow < waitUntil, "Timed out waiting; the program wrote:" + Environment.NewLine + Read(output));
                 Thread.Sleep(100);
             }
         }
