@@ -19,6 +19,7 @@ namespace WelroLio.Core.Config
         private static readonly object LockObject = new object();
         private static readonly Dictionary<Type, object> Singletons = new Dictionary<Type, object>();
         private static readonly Dictionary<Type, Type> ResolvedTypes = new Dictionary<Type, Type>();
+        private static readonly Dictionary<Type, object> RegisteredInstances = new Dictionary<Type, object>();
         private static readonly HashSet<Type> UnloadableTypes = new HashSet<Type>();
         private static List<Type> _appTypes;
 
@@ -45,6 +46,18 @@ namespace WelroLio.Core.Config
             {
                 var concreteType = GetImplementationType(typeof(TInterface));
                 return (TInterface)Create(concreteType, new Stack<Type>(), new KeyValuePair<Type, object>(typeof(TArg), arg));
+            }
+        }
+
+        /// <summary>
+        /// Has the container hand <paramref name="instance"/> for <typeparamref name="TInterface"/> until the next reset:
+        /// what the user would answer through a window, where no window can be shown.
+        /// </summary>
+        public static void RegisterInstance<TInterface>(TInterface instance)
+        {
+            lock (LockObject)
+            {
+                RegisteredInstances[typeof(TInterface)] = instance;
             }
         }
 
@@ -75,11 +88,16 @@ namespace WelroLio.Core.Config
                     }
                 }
                 Singletons.Clear();
+                RegisteredInstances.Clear();
             }
         }
 
         private static object Resolve(Type type, Stack<Type> chain, KeyValuePair<Type, object>? arg)
         {
+            object registered;
+            if (RegisteredInstances.TryGetValue(type, out registered))
+                return registered;
+
             return Create(GetImplementationType(type), chain, arg);
         }
 
