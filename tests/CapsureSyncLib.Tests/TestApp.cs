@@ -38,6 +38,9 @@ namespace WelroLio.Capsure.Tests
             thread.Start();
             started.WaitOne();
             _dispatcher = dispatcher;
+
+            // The app's UI dispatcher is this thread's, as the program's is its main thread's.
+            Get<IDispatcherWrapper>();
         }
 
         public T Get<T>()

@@ -20,12 +20,6 @@ namespace WelroLio.Capsure.Tests
     {
         private readonly TestApp _app = new TestApp();
 
-        public WebServiceTests()
-        {
-            // work that ends on a worker thread comes back on the app's UI dispatcher, known once this is created
-            _app.Get<IDispatcherWrapper>();
-        }
-
         public void Dispose()
         {
             _app.Dispose();
