@@ -40,6 +40,7 @@ namespace XRite.DeviceServices
         #region Fields
 
         private static readonly object ConnectionLock = new object();
+        private static SimulatedDevice _rebootingDevice;
 
         private readonly object _stateLock = new object();
         private readonly object _commandLock = new object();
@@ -91,6 +92,10 @@ namespace XRite.DeviceServices
         /// </summary>
         public static void Remove()
         {
+            // a device removed while it reboots does not come back
+            lock (ConnectionLock)
+                _rebootingDevice = null;
+
             var device = Connected;
             if (device != null)
                 ChangeConnection(device, false);
@@ -211,10 +216,21 @@ namespace XRite.DeviceServices
             _rebooted.Reset();
             _isRebooting = true;
             ChangeConnection(this, false);
+            lock (ConnectionLock)
+                _rebootingDevice = this;
             Task.Delay(RebootMilliseconds).ContinueWith(t =>
             {
+                bool isStillRebooting;
+                lock (ConnectionLock)
+                {
+                    isStillRebooting = _rebootingDevice == this;
+                    if (isStillRebooting)
+                        _rebootingDevice = null;
+                }
+
                 _isRebooting = false;
-                ChangeConnection(this, true);
+                if (isStillRebooting)
+                    ChangeConnection(this, true);
                 _rebooted.Set();
             });
         }

@@ -133,13 +133,10 @@ namespace WelroLio.Capsure.Tests
 
         private readonly TestApp _app;
         private server::SyncService.SyncServiceHost _host;
-        private bool _isConnected;
 
         public DeviceAndServiceRig(TestApp app)
         {
             _app = app;
-            // as at the program's start: work that ends on a worker thread is handed back to this app's dispatcher (DelegateHelper)
-            app.Get<IDispatcherWrapper>();
             Folder = Path.Combine(Path.GetTempPath(), "capsure-color-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(ServerFolder);
         }
@@ -202,7 +199,6 @@ namespace WelroLio.Capsure.Tests
             var deviceCenter = _app.Get<IDeviceCenter>();
             _app.Run(deviceCenter.Start);
             SimulatedDevice.Connect(DeviceFolder);
-            _isConnected = true;
             WaitUntil(() => _app.Run(() => tracker.HasActiveDevice));
         }
 
@@ -237,9 +233,6 @@ namespace WelroLio.Capsure.Tests
 
         public void Dispose()
         {
-            // a device that was told to reboot comes back later: wait for it, so that it does not come back during the next test
-            if (_isConnected)
-                WaitUntil(() => SimulatedDevice.Connected != null);
             SimulatedDevice.Remove();
             if (_host != null)
                 _host.Stop();

@@ -5,7 +5,9 @@ using WelroLio.Capsure.Core.Config;
 using WelroLio.Capsure.Core.Network;
 using WelroLio.Capsure.Core.Sync;
 using WelroLio.Capsure.SyncWebService;
+using WelroLio.Capsure.UI;
 using WelroLio.Core.Compression;
+using WelroLio.Core.Config;
 using Xunit;
 
 namespace WelroLio.Capsure.Tests
@@ -27,6 +29,26 @@ namespace WelroLio.Capsure.Tests
         {
             _rig.Dispose();
             _app.Dispose();
+        }
+
+        [Fact]
+        public void BackUpThenRestoreBringsBackTheCachedFilesOfTheDevice()
+        {
+            _rig.StartService();
+            _rig.Connect();
+            _rig.FullSync();
+            var archivePath = Path.Combine(_rig.Folder, "backup.zip");
+            InjectionContainer.RegisterInstance<IOfflineCacheSyncDialogShower>(new ArchivePathAnswer(archivePath));
+            var offlineCacheSyncModel = _app.Get<IOfflineCacheSyncModel>();
+
+            _app.RunToEnd(end => offlineCacheSyncModel.BeginCacheSync(true, end));
+            Assert.Equal(SyncResults.FinishedWithSuccess, offlineCacheSyncModel.LastSyncResult);
+            Directory.Delete(_app.Get<ISyncDownloadInfoUtility>().SyncCacheRootPath, true);
+
+            _app.RunToEnd(end => offlineCacheSyncModel.BeginCacheSync(false, end));
+            Assert.Equal(SyncResults.FinishedWithSuccess, offlineCacheSyncModel.LastSyncResult);
+            var restoredFandeck = _app.Get<IFileLocalCacheModel>().LoadLocalCachedFiles().Single(f => f.ObjectId == "FD-100");
+            Assert.Equal(DeviceAndServiceRig.FandeckData, _app.Get<ISyncFileDataCompressor>().ReadBytesFromFile(restoredFandeck));
         }
 
         [Fact]
@@ -107,6 +129,29 @@ namespace WelroLio.Capsure.Tests
                 end();
             }));
             return wasSuccess;
+        }
+
+        /// <summary>
+        /// The user's answer to the archive path dialog, which cannot be shown here.
+        /// </summary>
+        private sealed class ArchivePathAnswer : IOfflineCacheSyncDialogShower
+        {
+            private readonly string _archivePath;
+
+            public ArchivePathAnswer(string archivePath)
+            {
+                _archivePath = archivePath;
+            }
+
+            public string GetSaveCacheArchiveFilePath()
+            {
+                return _archivePath;
+            }
+
+            public string GetOpenCacheArchiveFilePath()
+            {
+                return _archivePath;
+            }
         }
     }
 }
