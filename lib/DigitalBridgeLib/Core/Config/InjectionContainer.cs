@@ -220,7 +220,7 @@ namespace WelroLio.Core.Config
         }
 
         /// <summary>
-        /// The concrete classes of the app's assemblies: this library and every assembly beside it that builds on it.
+        /// The public concrete classes of the app's assemblies: this library and every assembly beside it that builds on it.
         /// </summary>
         private static List<Type> AppTypes
         {
@@ -248,7 +248,7 @@ namespace WelroLio.Core.Config
             return AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => !a.IsDynamic && (a == thisAssembly || a.GetReferencedAssemblies().Any(r => r.Name == thisAssembly.GetName().Name)))
                 .SelectMany(GetLoadableTypes)
-                .Where(t => t.IsClass && !t.IsAbstract)
+                .Where(t => t.IsClass && !t.IsAbstract && t.IsVisible)
                 .ToList();
         }
 
