@@ -32,7 +32,7 @@ namespace WelroLio.Core.Config
         {
             lock (LockObject)
             {
-                return Resolve(type, new Stack<Type>(), null);
+                return Resolve(type, new Stack<Type>());
             }
         }
 
@@ -92,13 +92,13 @@ namespace WelroLio.Core.Config
             }
         }
 
-        private static object Resolve(Type type, Stack<Type> chain, KeyValuePair<Type, object>? arg)
+        private static object Resolve(Type type, Stack<Type> chain)
         {
             object registered;
             if (RegisteredInstances.TryGetValue(type, out registered))
                 return registered;
 
-            return Create(GetImplementationType(type), chain, arg);
+            return Create(GetImplementationType(type), chain, null);
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace WelroLio.Core.Config
         {
             try
             {
-                return Resolve(type, chain, null);
+                return Resolve(type, chain);
             }
             catch (TypeLoadException ex)
             {

@@ -31,9 +31,6 @@ namespace WelroLio.Core.UI
 
         public T SafeDispatch<T>(Func<T> func)
         {
-            if (Dispatcher.CheckAccess())
-                return func();
-
             var result = default(T);
             Dispatcher.InvokeAndWait(() => result = func());
             return result;

@@ -4,7 +4,7 @@ using System.Net;
 using System.Reflection;
 using System.Threading;
 using log4net;
-using WelroLio.Core.UI;
+using WelroLio.Core.Utility;
 
 namespace WelroLio.Core.Web
 {
@@ -14,14 +14,11 @@ namespace WelroLio.Core.Web
 
         private const int BufferSize = 64 * 1024;
 
-        private readonly IDispatcherWrapper _dispatcherWrapper;
-
         /// <summary>
-        /// Downloads on a worker thread and raises its events on the UI dispatcher, where the download was begun.
+        /// Downloads on a worker thread and raises its events on the UI dispatcher (through DelegateHelper).
         /// </summary>
-        public WebFileDownloader(IDispatcherWrapper dispatcherWrapper)
+        public WebFileDownloader()
         {
-            _dispatcherWrapper = dispatcherWrapper;
             BufferReadTimeoutMs = 5000;
         }
 
@@ -66,26 +63,26 @@ namespace WelroLio.Core.Web
                 error = exc;
             }
 
-            _dispatcherWrapper.SafeDispatch(() =>
+            DelegateHelper.BeginInvoke(() =>
             {
                 var completed = WebFileDownloadCompleted;
                 if (completed != null)
                 {
                     completed(this, new WebFileDownloadCompletedEventArgs(bytes, error, userState));
                 }
-            }, true);
+            });
         }
 
         private void OnProgress(WebFileDownloadProgressEventArgs e)
         {
-            _dispatcherWrapper.SafeDispatch(() =>
+            DelegateHelper.BeginInvoke(() =>
             {
                 var progress = WebFileDownloadProgress;
                 if (progress != null)
                 {
                     progress(this, e);
                 }
-            }, true);
+            });
         }
     }
 }
