@@ -201,15 +201,15 @@ namespace XRite.DeviceServices
             lock (_commandLock)
                 _lastCommand = _lastCommand.ContinueWith(t =>
                 {
-                    completed(Run(ownCommand, timeoutMs));
                     if (ownCommand.Name == "Reboot")
                         BeginReboot();
+                    completed(Run(ownCommand, timeoutMs));
                 });
             return true;
         }
 
         /// <summary>
-        /// Once its answer to Reboot is out, the device leaves and comes back; commands sent meanwhile wait for it.
+        /// On Reboot the device leaves and comes back, then answers it; commands sent meanwhile wait for it.
         /// </summary>
         private void BeginReboot()
         {

@@ -169,9 +169,9 @@ namespace WelroLio.Capsure.Tests
                 return files;
             }
 
-            public static void WaitUntil(Func<bool> condition)
+            public static void WaitUntil(Func<bool> condition, int timeoutSeconds = 10)
             {
-                var end = DateTime.UtcNow.AddSeconds(10);
+                var end = DateTime.UtcNow.AddSeconds(timeoutSeconds);
                 while (!condition())
                 {
                     Assert.True(DateTime.UtcNow < end, "The condition was not met in time.");

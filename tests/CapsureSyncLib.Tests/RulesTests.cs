@@ -53,6 +53,25 @@ namespace WelroLio.Capsure.Tests
         }
 
         [Fact]
+        public void AReloadUndoesUnsavedChangesAndLaterDeviceWritesAreSaved()
+        {
+            var syncOptions = _app.Get<ISyncOptionsModel>();
+            var syncTime = new DateTime(2026, 6, 7, 8, 9, 10);
+            var isUndone = _app.Run(() =>
+            {
+                syncOptions.Save();
+                syncOptions.GetDeviceOptions("dev1").ShouldSyncAllFanDecks = false;
+                syncOptions.Load();
+                syncOptions.SaveLastSuccessfulSyncDateTime("dev1", syncTime);
+                return syncOptions.GetDeviceOptions("dev1").ShouldSyncAllFanDecks;
+            });
+
+            _app.Run(InjectionContainer.Reset);
+            Assert.True(isUndone);
+            Assert.Equal(syncTime, _app.Get<IDeviceSyncOptionsModel>()["dev1"].LastSuccessfulSyncDateTime);
+        }
+
+        [Fact]
         public void SelectionIsNotKeptWhenAllFanDecksAreSynced()
         {
             var deviceOptions = _app.Get<IDeviceSyncOptionsModel>();

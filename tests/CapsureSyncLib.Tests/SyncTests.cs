@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using WelroLio.Capsure.Core.Sync;
 using WelroLio.Capsure.SyncWebService;
+using WelroLio.Capsure.UI;
+using WelroLio.Capsure.Core.WebService;
+using XRite.DeviceServices;
 using Xunit;
 using Service = WelroLio.Capsure.Tests.WebServiceTests.Service;
 using SimDevice = WelroLio.Capsure.Tests.DeviceTests.SimDevice;
@@ -47,6 +50,25 @@ namespace WelroLio.Capsure.Tests
 
                 Assert.Equal(SyncResults.FinishedWithSuccess, _app.Run(() => sync.LastSyncResult));
                 Assert.Equal(written, WriteTimes(device.Folder));
+            }
+        }
+
+        [Fact]
+        public void RebootsOfTheSyncAtConnectionKeepTheWebSessionAndTheDeviceLeavingClosesIt()
+        {
+            using (new Service())
+            {
+                _app.Get<ISyncProcessViewModel>();
+                var sync = _app.Get<ISyncModel>();
+                var webService = _app.Get<ISyncWebServiceModel>();
+                using (new SimDevice(_app))
+                {
+                    SimDevice.WaitUntil(() => _app.Run(() => sync.LastSyncResult) == SyncResults.FinishedWithSuccess, 60);
+                    Assert.NotNull(_app.Run(() => webService.SessionId));
+
+                    SimulatedDevice.Remove();
+                    SimDevice.WaitUntil(() => _app.Run(() => webService.SessionId) == null);
+                }
             }
         }
 

@@ -38,13 +38,13 @@ namespace WelroLio.Core.Config
                 {
                     using (var stream = File.OpenRead(_filePath))
                     {
-                        _data = (OptionsData)_serializer.Deserialize(stream);
+                        _data.Entries = ((OptionsData)_serializer.Deserialize(stream)).Entries;
                     }
                 }
                 catch (InvalidOperationException ex)
                 {
                     Log.Error(string.Format("Unable to read options file [{0}]; using defaults.", _filePath), ex);
-                    _data = new OptionsData();
+                    _data.Entries = new OptionsEntry[0];
                 }
             }
 
