@@ -48,6 +48,8 @@ namespace WelroLio.Capsure
             listenerThread.Start();
 
             var syncProcessViewModel = InjectionContainer.GetInstance<ISyncProcessViewModel>();
+            var syncTray = InjectionContainer.GetInstance<SyncTray>();
+            syncTray.Show();
             if (syncProcessViewModel.WasSettingsViewRequestedByStartupArg)
             {
                 var syncDialogShower = InjectionContainer.GetInstance<ISyncDialogShower>();
@@ -57,6 +59,7 @@ namespace WelroLio.Capsure
             InjectionContainer.GetInstance<IDeviceCenter>().Start();
 
             Dispatcher.Run();
+            syncTray.Dispose();
             return 0;
         }
 

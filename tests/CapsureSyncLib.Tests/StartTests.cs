@@ -1,10 +1,14 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
+using WelroLio.Capsure.Core.Config;
 using WelroLio.Capsure.Core.Network;
 using WelroLio.Capsure.UI;
+using WelroLio.Core.Config;
 using Xunit;
 
 namespace WelroLio.Capsure.Tests
@@ -53,6 +57,38 @@ namespace WelroLio.Capsure.Tests
 
                 app.Run(() => app.Get<ISyncProtocolHandler>().HandleNewInstanceStarted(LaunchActions.Sync));
                 Assert.True(syncProcessViewModel.WasAutoSyncRequestedByStartupArg);
+            }
+        }
+
+        [Fact]
+        public void TrayWorksOfflineAndShowsTheDiagnosticCommandsOnlyWhenAsked()
+        {
+            foreach (var areTestCommandsVisible in new[] { false, true })
+            {
+                using (var app = new TestApp())
+                {
+                    Directory.CreateDirectory(TestApp.AppFolder);
+                    File.WriteAllText(Path.Combine(TestApp.AppFolder, "device_options.xml"),
+                        "<Options xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"><Option Key=\"AreSyncTrayTestCommandsVisible\">"
+                        + "<Value xsi:type=\"xsd:boolean\">" + areTestCommandsVisible.ToString().ToLowerInvariant() + "</Value></Option></Options>");
+                    var tray = app.Get<SyncTray>();
+                    app.Run(tray.Show);
+                    try
+                    {
+                        var items = tray.Menu.Items.OfType<ToolStripMenuItem>().ToList();
+                        Assert.Equal(areTestCommandsVisible ? 4 : 1, items.Single(i => i.HasDropDownItems).DropDownItems.Count);
+
+                        items.Single(i => i.Text == "Work offline").PerformClick();
+                        var offlineModeModel = app.Get<IOfflineModeModel>();
+                        DeviceTests.SimDevice.WaitUntil(() => app.Run(() => offlineModeModel.IsWorkingOffline));
+                        app.Run(InjectionContainer.Reset);
+                        Assert.True(app.Get<ISyncAppOptionsModel>().IsWorkingOffline);
+                    }
+                    finally
+                    {
+                        tray.Dispose();
+                    }
+                }
             }
         }
 

@@ -5,6 +5,8 @@ namespace WelroLio.Core.UI
     /// </summary>
     public interface IAppQuitRequestTracker
     {
+        bool IsQuitSuspended { get; }
+
         void SuspendQuit();
 
         void ResumeQuit();
