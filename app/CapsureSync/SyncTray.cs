@@ -85,13 +85,13 @@ namespace WelroLio.Capsure
                 helpItem.DropDownItems.Add(CommandItem("Decompress file...", _syncProcessViewModel.DecompressFileCommand));
             }
 
-            _workOfflineItem = new ToolStripMenuItem("Work offline", null, (sender, e) => RunOnUiThread(() => _offlineModeModel.IsWorkingOffline = !_offlineModeModel.IsWorkingOffline));
+            _workOfflineItem = ActionItem("Work offline", () => _offlineModeModel.IsWorkingOffline = !_offlineModeModel.IsWorkingOffline);
 
             Menu = new ContextMenuStrip();
             Menu.Items.AddRange(new ToolStripItem[]
             {
                 CommandItem("Sync now", _syncProcessViewModel.SyncCommand),
-                new ToolStripMenuItem("Settings...", null, (sender, e) => RunOnUiThread(_syncDialogShower.ShowSettingsView)),
+                ActionItem("Settings...", _syncDialogShower.ShowSettingsView),
                 new ToolStripSeparator(),
                 CommandItem("Export measurements...", _syncProcessViewModel.ExportMeasurementsCommand),
                 CommandItem("Back up offline cache...", _syncProcessViewModel.BackUpOfflineCacheCommand),
@@ -101,7 +101,7 @@ namespace WelroLio.Capsure
                 CommandItem("Register", _syncProcessViewModel.RegisterCommand),
                 helpItem,
                 new ToolStripSeparator(),
-                new ToolStripMenuItem("Exit", null, (sender, e) => RunOnUiThread(Exit))
+                ActionItem("Exit", Exit)
             });
             Menu.Opening += OnMenuOpening;
 
@@ -112,7 +112,17 @@ namespace WelroLio.Capsure
 
         private ToolStripMenuItem CommandItem(string text, ICommand command)
         {
-            return new ToolStripMenuItem(text, null, (sender, e) => RunOnUiThread(() => command.Execute(null))) { Tag = command };
+            var item = ActionItem(text, () => command.Execute(null));
+            item.Tag = command;
+            return item;
+        }
+
+        /// <summary>
+        /// A menu item whose click runs the action on the app's UI dispatcher, never on the menu's thread.
+        /// </summary>
+        private ToolStripMenuItem ActionItem(string text, Action action)
+        {
+            return new ToolStripMenuItem(text, null, (sender, e) => _dispatcherWrapper.SafeDispatch(action, true));
         }
 
         /// <summary>
@@ -125,11 +135,6 @@ namespace WelroLio.Capsure
             var canExecute = _dispatcherWrapper.SafeDispatch(() => commandItems.Select(i => ((ICommand)i.Tag).CanExecute(null)).ToList());
             for (var index = 0; index < commandItems.Count; index++)
                 commandItems[index].Enabled = canExecute[index];
-        }
-
-        private void RunOnUiThread(Action action)
-        {
-            _dispatcherWrapper.SafeDispatch(action, true);
         }
 
         private void OnSyncProcessPropertyChanged(object sender, PropertyChangedEventArgs e)
