@@ -37,10 +37,15 @@ namespace WelroLio.Capsure.Tests
             _rig.StartService();
             _rig.Connect();
             _rig.FullSync();
-            var archivePath = Path.Combine(_rig.Folder, "backup.zip");
+            var archivePath = Path.Combine(_rig.Folder, "backups", "backup.zip");
             InjectionContainer.RegisterInstance<IOfflineCacheSyncDialogShower>(new ArchivePathAnswer(archivePath));
             var offlineCacheSyncModel = _app.Get<IOfflineCacheSyncModel>();
 
+            // the archive's folder is gone: the back-up fails
+            _app.RunToEnd(end => offlineCacheSyncModel.BeginCacheSync(true, end));
+            Assert.Equal(SyncResults.FinishedWithError, offlineCacheSyncModel.LastSyncResult);
+
+            Directory.CreateDirectory(Path.GetDirectoryName(archivePath));
             _app.RunToEnd(end => offlineCacheSyncModel.BeginCacheSync(true, end));
             Assert.Equal(SyncResults.FinishedWithSuccess, offlineCacheSyncModel.LastSyncResult);
             Directory.Delete(_app.Get<ISyncDownloadInfoUtility>().SyncCacheRootPath, true);
@@ -61,7 +66,7 @@ namespace WelroLio.Capsure.Tests
             var archivePath = Path.Combine(_rig.Folder, "cache.zip");
             var compressor = _app.Get<IFolderCompressor>();
             var processor = _app.Get<IOfflineCacheFolderArchiveProcessor>();
-            _app.RunToEnd(end => compressor.BeginCompress(cacheRootPath, archivePath, processor, end));
+            _app.RunToEnd(end => compressor.BeginCompress(cacheRootPath, archivePath, processor, wasSuccess => end()));
             Directory.Delete(cacheRootPath, true);
 
             Assert.True(Decompress(archivePath, Path.GetDirectoryName(cacheRootPath)));

@@ -134,7 +134,17 @@ namespace WelroLio.Capsure.Core.Sync
         return;
       }
 
-      _syncFileDataCompressor.WriteBytesToFile(bytes, filePathToSave, false);
+      try
+      {
+        _syncFileDataCompressor.WriteBytesToFile(bytes, filePathToSave, false);
+      }
+      catch (Exception)
+      {
+        _dialogShower.ShowMessageDialog(
+          "Error",
+          "Unable to write specified file.",
+          MessageBoxImage.Error);
+      }
     }
   }
 }

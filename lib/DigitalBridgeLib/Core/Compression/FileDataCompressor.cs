@@ -27,6 +27,7 @@ namespace WelroLio.Core.Compression
             {
                 Log.ErrorFormat("Could not write [{0}]: {1}", filePath, exc);
                 if (File.Exists(filePath)) { File.Delete(filePath); }
+                throw;
             }
         }
 

@@ -14,10 +14,11 @@ namespace WelroLio.Core.Compression
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        public void BeginCompress(string folderPath, string archiveFilePath, IFolderArchiveProcessor archiveProcessor, Action finishAction)
+        public void BeginCompress(string folderPath, string archiveFilePath, IFolderArchiveProcessor archiveProcessor, Action<bool> finishAction)
         {
             ThreadPool.QueueUserWorkItem(state =>
             {
+                var wasSuccess = false;
                 try
                 {
                     var topLevelFolder = new FolderRecord(folderPath);
@@ -37,13 +38,14 @@ namespace WelroLio.Core.Compression
                     }
 
                     Log.InfoFormat("Archived [{0}] to [{1}].", folderPath, archiveFilePath);
+                    wasSuccess = true;
                 }
                 catch (Exception exc)
                 {
                     Log.ErrorFormat("Error archiving [{0}] to [{1}]:{2}{3}", folderPath, archiveFilePath, Environment.NewLine, exc);
                 }
 
-                DelegateHelper.BeginInvoke(finishAction);
+                DelegateHelper.BeginInvoke(finishAction, wasSuccess);
             });
         }
 
@@ -67,11 +69,16 @@ namespace WelroLio.Core.Compression
                 var wasSuccess = false;
                 try
                 {
+                    // Every entry must land inside the destination folder.
+                    var destinationFullPath = Path.GetFullPath(destinationFolderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                     using (var archive = ZipFile.OpenRead(archiveFilePath))
                     {
                         foreach (var entry in archive.Entries)
                         {
-                            var path = Path.Combine(destinationFolderPath, entry.FullName);
+                            var path = Path.GetFullPath(Path.Combine(destinationFolderPath, entry.FullName));
+                            if (!path.StartsWith(destinationFullPath, StringComparison.Ordinal))
+                                throw new IOException(String.Format("Archive entry [{0}] lies outside [{1}].", entry.FullName, destinationFolderPath));
+
                             if (entry.FullName.EndsWith("/", StringComparison.Ordinal))
                             {
                                 Directory.CreateDirectory(path);

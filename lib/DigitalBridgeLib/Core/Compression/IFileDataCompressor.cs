@@ -3,7 +3,7 @@ namespace WelroLio.Core.Compression
     public interface IFileDataCompressor
     {
         /// <summary>
-        /// Writes the bytes to the file, gzip-compressed if <paramref name="shouldCompress"/>.
+        /// Writes the bytes to the file, gzip-compressed if <paramref name="shouldCompress"/>; throws if it cannot, leaving no partial file.
         /// </summary>
         void CompressAndWriteBytesToFile(byte[] bytes, string filePath, bool shouldCompress);
 

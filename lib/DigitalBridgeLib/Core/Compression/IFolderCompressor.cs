@@ -9,12 +9,12 @@ namespace WelroLio.Core.Compression
     {
         /// <summary>
         /// Archives the folder (as the archive's top-level folder) after <paramref name="archiveProcessor"/> has pruned it,
-        /// then calls <paramref name="finishAction"/>.
+        /// then calls <paramref name="finishAction"/> with whether it succeeded.
         /// </summary>
-        void BeginCompress(string folderPath, string archiveFilePath, IFolderArchiveProcessor archiveProcessor, Action finishAction);
+        void BeginCompress(string folderPath, string archiveFilePath, IFolderArchiveProcessor archiveProcessor, Action<bool> finishAction);
 
         /// <summary>
-        /// Extracts the archive into the folder, replacing files of the same name, then calls
+        /// Extracts the archive into the folder, replacing files of the same name, and fails on an entry outside it; then calls
         /// <paramref name="finishAction"/> with whether it succeeded.
         /// </summary>
         void BeginDecompress(string archiveFilePath, string destinationFolderPath, Action<bool> finishAction);

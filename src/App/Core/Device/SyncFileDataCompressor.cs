@@ -79,7 +79,18 @@ namespace WelroLio.Capsure.Core.Sync
 			}
 
 			var tempFilePath = _fileUtility.GetTempFilePath();
-			_fileDataCompressor.CompressAndWriteBytesToFile(bytes, tempFilePath, false);
+			try
+			{
+				_fileDataCompressor.CompressAndWriteBytesToFile(bytes, tempFilePath, false);
+			}
+			catch (Exception exception)
+			{
+				if (IsLogErrorEnabled)
+				{
+					Log.ErrorFormat("Unable to write temporary file for [{0}]:{1}{2}", fileInfo, Environment.NewLine, exception);
+				}
+				return false;
+			}
 			if (IsLogDebugEnabled)
 			{
 				Log.DebugFormat("Wrote out compressed file [{0}] to [{1}] for device upload.", fileInfo, tempFilePath);

@@ -119,6 +119,12 @@ namespace WelroLio.Capsure.Properties {
             }
         }
         
+        public static string OfflineCacheSyncModel_ErrorWritingArchive {
+            get {
+                return ResourceManager.GetString("OfflineCacheSyncModel_ErrorWritingArchive", resourceCulture);
+            }
+        }
+        
         public static string OfflineModeModel_CancelButtonText {
             get {
                 return ResourceManager.GetString("OfflineModeModel_CancelButtonText", resourceCulture);

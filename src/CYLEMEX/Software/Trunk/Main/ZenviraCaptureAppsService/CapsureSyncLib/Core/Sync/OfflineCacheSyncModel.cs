@@ -220,7 +220,17 @@ namespace WelroLio.Capsure.Core.Sync
         {
             CurrentSyncStep = SyncSteps.WriteArchive;
             _folderCompressor.BeginCompress(_syncDownloadInfoUtility.SyncCacheRootPath, _syncArchiveFilePath,
-                                            _offlineCacheFolderArchiveProcessor, SetStatusAndEndSync);
+                                            _offlineCacheFolderArchiveProcessor, EndWriteArchive);
+        }
+
+        private void EndWriteArchive(bool wasSuccess)
+        {
+            if (!wasSuccess)
+            {
+                _syncErrorCollector.AddGeneralError(Properties.Resources.OfflineCacheSyncModel_ErrorWritingArchive);
+            }
+
+            SetStatusAndEndSync();
         }
 
         private void SetStatusAndEndSync()
