@@ -44,7 +44,9 @@ namespace WelroLio.Capsure.UI
         {
             if (e.PropertyName == "Errors")
             {
-                FormatErrorsFromCollector();
+                // The list is formatted when the view first reads it.
+                if (_observableErrors != null)
+                    FormatErrorsFromCollector();
                 NotifyAllPublicPropertiesChanged();
             }
         }

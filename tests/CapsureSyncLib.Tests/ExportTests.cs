@@ -61,6 +61,16 @@ namespace WelroLio.Capsure.Tests
         }
 
         [Fact]
+        public void AudioTagThatCannotBeWrittenIsCollectedAndTheExportEnds()
+        {
+            _rig.Connect(new SimulatedMeasurement { Name = "Wall", Lab = "50 10 -20", AudioFile = "wall.wav" });
+            File.WriteAllText(Path.Combine(_rig.Folder, "out_files"), "");
+
+            Assert.Equal("Wall", Export().Single().Name);
+            Assert.Equal(Resources.SyncErrorCollector_ErrorExportingMeasurements, _app.Get<ISyncErrorCollector>().Errors.Single());
+        }
+
+        [Fact]
         public void MeasurementsThatCannotBeBridgedAreLeftOutWithAWarning()
         {
             _rig.Connect(new SimulatedMeasurement { Name = "Wall", Lab = "50 10 -20" },

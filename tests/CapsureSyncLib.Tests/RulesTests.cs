@@ -129,7 +129,8 @@ namespace WelroLio.Capsure.Tests
             Assert.Equal(Resources.SyncStatusBuilder_NeverSynchedStatus, builder.BuildStatus(now, DateTime.MinValue));
             Assert.Equal(string.Format(Resources.SyncStatusBuilder_Today, now.AddHours(-1).ToShortTimeString()), builder.BuildStatus(now, now.AddHours(-1)));
             Assert.Equal(string.Format(Resources.SyncStatusBuilder_Yesterday, now.AddHours(-20).ToShortTimeString()), builder.BuildStatus(now, now.AddHours(-20)));
-            Assert.Equal(string.Format(Resources.SyncStatusBuilder_XDaysAgo, 4, now.AddDays(-3).ToShortTimeString()), builder.BuildStatus(now, now.AddDays(-3)));
+            Assert.Equal(string.Format(Resources.SyncStatusBuilder_XDaysAgo, 3, now.AddDays(-3).ToShortTimeString()), builder.BuildStatus(now, now.AddDays(-3)));
+            Assert.Equal(string.Format(Resources.SyncStatusBuilder_XDaysAgo, 2, now.AddDays(-2).AddHours(-1).ToShortTimeString()), builder.BuildStatus(now, now.AddDays(-2).AddHours(-1)));
         }
 
         [Fact]

@@ -75,12 +75,20 @@ namespace WelroLio.Capsure.Tests
         [Fact]
         public void FileInfoSyncMergesOnlineAndDeviceFiles()
         {
-            using (new Service())
+            using (var service = new Service())
             using (new SimDevice(_app, SimDevice.FileOnDevice("1", FileTypes.Fandeck, "FD-100", "Interior Colors", "1.20", new byte[] { 1 })))
             {
                 var model = _app.Get<IFileInfoSyncAndExportMeasModel>();
+                var fileInfoSyncModel = _app.Get<IFileInfoSyncModel>();
+                var isSyncInProgressSeen = new List<bool>();
+                _app.Run(() => fileInfoSyncModel.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == "IsSyncInProgress")
+                        isSyncInProgressSeen.Add(fileInfoSyncModel.IsSyncInProgress);
+                });
                 _app.RunToEnd(end => model.BeginSync(FileInfoSyncTypes.FullFileInfoSync, end));
 
+                Assert.Equal(new[] { true, false }, isSyncInProgressSeen);
                 Assert.Equal(SyncResults.FinishedWithSuccess, _app.Run(() => model.LastSyncResult));
                 var fileInfoModel = _app.Get<IFileInfoModel>();
                 var files = _app.Run(() => fileInfoModel.GetSyncAvailableFiles(SimDevice.Id).ToDictionary(f => f.ObjectId));
@@ -88,6 +96,13 @@ namespace WelroLio.Capsure.Tests
                 Assert.True(files["FD-100"].IsOnDevice && files["FD-100"].IsOnline);
                 Assert.Equal(FileSyncActions.SyncFromOnlineToLocalCacheAndDevice, files["FW-1"].NextSyncAction);
                 Assert.Equal(FileSyncActions.SyncFromOnlineToLocalCacheAndDevice, files["DS-1"].NextSyncAction);
+
+                // a failed request for the online files keeps the rights that the last list gave
+                File.Delete(Path.Combine(service.DataDir, "firmware.bin"));
+                _app.RunToEnd(end => model.BeginSync(FileInfoSyncTypes.FullFileInfoSync, end));
+
+                Assert.Equal(SyncResults.FinishedWithError, _app.Run(() => model.LastSyncResult));
+                Assert.Contains("FW-1", _app.Run(() => _app.Get<IDeviceFileRightsModel>().GetAuthorizedFileIds(SimDevice.Id)));
             }
         }
 
@@ -127,6 +142,21 @@ namespace WelroLio.Capsure.Tests
                 Assert.Equal(SyncResults.FinishedWithError, _app.Run(() => sync.LastSyncResult));
                 Assert.NotEmpty(_app.Get<ISyncErrorCollector>().Errors);
                 Assert.False(device.State.IsScreenLocked);
+            }
+        }
+
+        [Fact]
+        public void DownloadThatCannotBeWrittenIsCollectedAndTheSyncEnds()
+        {
+            using (new Service())
+            using (new SimDevice(_app))
+            {
+                Directory.CreateDirectory(Path.Combine(_app.Get<ISyncDownloadInfoUtility>().SyncCacheRootPath, "Fandecks", "FD-100.data"));
+                var sync = _app.Get<ISyncModel>();
+                _app.RunToEnd(sync.BeginFullSync);
+
+                Assert.Equal(SyncResults.FinishedWithError, _app.Run(() => sync.LastSyncResult));
+                Assert.Contains(_app.Get<ISyncErrorCollector>().Errors, e => e.Contains("Interior Colors"));
             }
         }
 

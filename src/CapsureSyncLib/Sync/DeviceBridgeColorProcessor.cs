@@ -209,8 +209,15 @@ namespace WelroLio.Capsure.Core.Sync
     private static void EndFlagMissingDeviceMeasurementFanDecks(IAsyncResult iar)
     {
       AsyncResult result = (AsyncResult)iar;
-      Action<string, IEnumerable<Color>> action = (Action<string, IEnumerable<Color>>)result.AsyncDelegate;
-      action.EndInvoke(result);
+      try
+      {
+        Action<string, IEnumerable<Color>> action = (Action<string, IEnumerable<Color>>)result.AsyncDelegate;
+        action.EndInvoke(result);
+      }
+      catch (Exception ex)
+      {
+        if (IsLogErrorEnabled) Log.ErrorFormat("Error flagging missing device measurement fan decks:{0}{1}", Environment.NewLine, ex);
+      }
 
       var endAction = (Action)result.AsyncState;
 

@@ -405,24 +405,36 @@ namespace WelroLio.Capsure.Core.Sync
 				return;
 			}
 
-			if (!_fileUtility.DirectoryExists(_audioTagSubdirPath))
+			try
 			{
+				if (!_fileUtility.DirectoryExists(_audioTagSubdirPath))
+				{
+					if (IsLogDebugEnabled)
+					{
+						Log.DebugFormat("Creating audio tag directory [{0}] ...", _audioTagSubdirPath);
+					}
+					_fileUtility.CreateDirectory(_audioTagSubdirPath);
+				}
+
+				var downloadOutputPath = response.Command.GetArgumentStringValue(OutputPathKey);
 				if (IsLogDebugEnabled)
 				{
-					Log.DebugFormat("Creating audio tag directory [{0}] ...", _audioTagSubdirPath);
+					Log.DebugFormat("Successfully received device data, writing audio file to [{0}] ...", downloadOutputPath);
 				}
-				_fileUtility.CreateDirectory(_audioTagSubdirPath);
-			}
 
-			var downloadOutputPath = response.Command.GetArgumentStringValue(OutputPathKey);
-			if (IsLogDebugEnabled)
-			{
-				Log.DebugFormat("Successfully received device data, writing audio file to [{0}] ...", downloadOutputPath);
+				using (var written = new FileStream(downloadOutputPath, FileMode.Create, FileAccess.Write))
+				{
+					written.Write(bytes, 0, bytes.Length);
+				}
 			}
-
-			using (var written = new FileStream(downloadOutputPath, FileMode.Create, FileAccess.Write))
+			catch (Exception exception)
 			{
-				written.Write(bytes, 0, bytes.Length);
+				if (IsLogErrorEnabled)
+				{
+					Log.ErrorFormat("Unable to write audio tag [{0}]:{1}{2}", measurementAudioDeviceFileName, Environment.NewLine, exception);
+				}
+
+				_syncErrorCollector.AddExportMeasurementsError(false);
 			}
 		}
 

@@ -145,6 +145,12 @@ namespace WelroLio.Capsure.Core.Sync
 
 		private void EndRequestOnlineFiles(bool result, FileInfo[] files)
 		{
+			if (!result)
+			{
+				UnlockScreenForDeviceSync();
+				return;
+			}
+
 			_fileInfoModel.SetOnlineFiles(SyncDeviceId, files);
 			var onlineFiles = _fileInfoModel.GetOnlineFiles(SyncDeviceId);
 
@@ -314,14 +320,15 @@ namespace WelroLio.Capsure.Core.Sync
 			}
 			set
 			{
+				var wasSyncInProgress = IsSyncInProgress;
 				_currentSyncStep = value;
-				NotifySyncStatusChanged();
+				NotifySyncStatusChanged(wasSyncInProgress != IsSyncInProgress);
 			}
 		}
 
-		private void NotifySyncStatusChanged()
+		private void NotifySyncStatusChanged(bool isSyncInProgressChanged)
 		{
-			if (CurrentSyncStep == SyncSteps.CheckOnlineSession || CurrentSyncStep == SyncSteps.NotStarted)
+			if (isSyncInProgressChanged)
 			{
 				NotifyPropertyChanged("IsSyncInProgress");
 			}

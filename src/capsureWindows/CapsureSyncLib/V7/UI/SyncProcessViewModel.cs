@@ -334,9 +334,10 @@ namespace WelroLio.Capsure.UI
 
         private void DecompressFile()
         {
+            var wasProcessingDeviceCommand = IsProcessingDeviceCommand;
             IsProcessingDeviceCommand = true;
             _deviceFileLoader.DecompressUserSelectedFile();
-            IsProcessingDeviceCommand = false;
+            IsProcessingDeviceCommand = wasProcessingDeviceCommand;
         }
 
         /// <summary>

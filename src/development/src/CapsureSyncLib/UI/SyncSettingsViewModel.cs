@@ -473,8 +473,8 @@ namespace WelroLio.Capsure.UI
                                 {
                                     Log.DebugFormat("Logo image [{0}] was successfully loaded.", welcomeScreenFile.Name);
                                 }
-                                LastShownLogo = new KeyValuePair<string, BitmapImage>(welcomeScreenFile.ObjectId, fileLogoImage);
                             }
+                            LastShownLogo = new KeyValuePair<string, BitmapImage>(welcomeScreenFile.ObjectId, fileLogoImage);
                         }
 
                         // Even if the logo file failed to load, KeyValue.Value will return

@@ -25,9 +25,9 @@ namespace WelroLio.Capsure.Core.Sync {
                 return String.Format(Resources.SyncStatusBuilder_Yesterday, lastSyncDateTime.ToShortTimeString());
             }
 
-            TimeSpan timeSpan = comparisonTime.Subtract(lastSyncDateTime);
+            TimeSpan timeSpan = todayMidnight.Subtract(lastSyncDateTime.Date);
 
-            return String.Format(Resources.SyncStatusBuilder_XDaysAgo, timeSpan.Days + 1, lastSyncDateTime.ToShortTimeString());
+            return String.Format(Resources.SyncStatusBuilder_XDaysAgo, timeSpan.Days, lastSyncDateTime.ToShortTimeString());
         }
     }
 }

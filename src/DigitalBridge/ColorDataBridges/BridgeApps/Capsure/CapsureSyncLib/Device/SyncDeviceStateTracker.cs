@@ -224,7 +224,7 @@ namespace WelroLio.Capsure.Core.Device
       if (_deviceAvailableCommandHolder != null)
       {
         var deviceId = _deviceAvailableCommandHolder.DeviceId;
-        if (!ActiveDeviceId.Equals(deviceId))
+        if (!String.Equals(ActiveDeviceId, deviceId))
         {
           if (!HasActiveDeviceId)
           {
