@@ -89,8 +89,10 @@ namespace WelroLio.Capsure.Core.Sync
 				{
 					Log.ErrorFormat("Unable to write temporary file for [{0}]:{1}{2}", fileInfo, Environment.NewLine, exception);
 				}
+
 				return false;
 			}
+
 			if (IsLogDebugEnabled)
 			{
 				Log.DebugFormat("Wrote out compressed file [{0}] to [{1}] for device upload.", fileInfo, tempFilePath);
