@@ -113,7 +113,7 @@ namespace WelroLio.Capsure.UI
 
         private void OnSyncDeviceStateTrackerPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "HasActiveDevice")
+            if (e.PropertyName == DeviceStateTrackerProperties.HasActiveDevice)
             {
                 CheckForActiveDevice();
                 ForceCommandCanExecuteCheck();
@@ -298,7 +298,7 @@ namespace WelroLio.Capsure.UI
         {
             _checkboxPromptViewModel = _syncDialogShower.RegistrationPromptViewModel;
 
-            _checkboxPromptViewModel.Title = String.Format("{0} - {1}", Resources.RegistrationViewModel_Title, _appLevelModel.Title);
+            _checkboxPromptViewModel.Title = String.Format(TimedSyncDialogShower.DialogTitleWithAppNameFormat, Resources.RegistrationViewModel_Title, _appLevelModel.Title);
             _checkboxPromptViewModel.PromptText = Resources.RegistrationViewModel_PromptText;
             _checkboxPromptViewModel.CheckboxText = Resources.RegistrationViewModel_CheckboxText;
             _checkboxPromptViewModel.IsCheckboxChecked = !_syncAppOptionsModel.CanShowRegistrationReminders;       // Must be inverted

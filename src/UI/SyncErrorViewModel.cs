@@ -29,7 +29,7 @@ namespace WelroLio.Capsure.UI
 
         private void RegisterListeners()
         {
-            _syncErrorCollector.PropertyChanged += OnSyncCollectorPropertyChanged;
+            _syncErrorCollector.PropertyChanged += OnSyncErrorCollectorPropertyChanged;
         }
 
         #endregion
@@ -37,10 +37,10 @@ namespace WelroLio.Capsure.UI
         protected override void OnDispose()
         {
             base.OnDispose();
-            _syncErrorCollector.PropertyChanged -= OnSyncCollectorPropertyChanged;
+            _syncErrorCollector.PropertyChanged -= OnSyncErrorCollectorPropertyChanged;
         }
 
-        private void OnSyncCollectorPropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void OnSyncErrorCollectorPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "Errors")
             {

@@ -164,7 +164,7 @@ namespace WelroLio.Capsure.UI
         /// </summary>
         public string SyncStatus
         {
-            get { return GetStatusSync(false); }
+            get { return GetSyncStatus(false); }
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace WelroLio.Capsure.UI
         /// </summary>
         public string SyncStatusDetailed
         {
-            get { return GetStatusSync(true); }
+            get { return GetSyncStatus(true); }
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace WelroLio.Capsure.UI
 
         #endregion // Bound properties
 
-        private string GetStatusSync(bool prependDeviceStatusLabel)
+        private string GetSyncStatus(bool prependDeviceStatusLabel)
         {
             string statusMessage;
             if (IsSyncInProgress)
@@ -291,9 +291,9 @@ namespace WelroLio.Capsure.UI
         /// </summary>
         public ICommand UploadFileCommand
         {
-            get { return _uploadFanDeckCommand ?? (_uploadFanDeckCommand = new RelayCommand(UploadFile, CanUploadFile)); }
+            get { return _uploadFileCommand ?? (_uploadFileCommand = new RelayCommand(UploadFile, CanUploadFile)); }
         }
-        private ICommand _uploadFanDeckCommand;
+        private ICommand _uploadFileCommand;
 
         private bool CanUploadFile()
         {

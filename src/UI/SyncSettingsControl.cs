@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using WelroLio.Capsure.Core.Sync;
@@ -41,13 +40,13 @@ namespace WelroLio.Capsure.UI
         public void StartProgressAnimation()
         {
             _progressAnimation.StartAnimation();
-            Dispatcher.SafeDispatch(new Action(() => SetProgressControlVisible(Visibility.Visible)), true);
+            Dispatcher.SafeDispatch(() => SetProgressControlVisible(Visibility.Visible), true);
         }
 
         public void StopProgressAnimation()
         {
             _progressAnimation.StopAnimation();
-            Dispatcher.SafeDispatch(new Action(() => SetProgressControlVisible(Visibility.Collapsed)), true);
+            Dispatcher.SafeDispatch(() => SetProgressControlVisible(Visibility.Collapsed), true);
         }
 
         private void OnProgressAnimationImageUpdated(BitmapImage bitmapImage)

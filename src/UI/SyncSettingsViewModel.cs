@@ -96,7 +96,7 @@ namespace WelroLio.Capsure.UI
         {
             _deviceStateTracker.PropertyChanged += OnDeviceStateTrackerPropertyChanged;
             _deviceStateTracker.DeviceStateChanged += OnDeviceStateChanged;
-            _syncProcessViewModel.PropertyChanged += OnSyncProcessStateTrackerPropertyChanged;
+            _syncProcessViewModel.PropertyChanged += OnSyncProcessViewModelPropertyChanged;
             _fileInfoModel.SyncAvailableFilesUpdated += OnSyncAvailableFilesUpdated;
         }
 
@@ -112,7 +112,7 @@ namespace WelroLio.Capsure.UI
 
             _deviceStateTracker.PropertyChanged -= OnDeviceStateTrackerPropertyChanged;
             _deviceStateTracker.DeviceStateChanged -= OnDeviceStateChanged;
-            _syncProcessViewModel.PropertyChanged -= OnSyncProcessStateTrackerPropertyChanged;
+            _syncProcessViewModel.PropertyChanged -= OnSyncProcessViewModelPropertyChanged;
             _fileInfoModel.SyncAvailableFilesUpdated -= OnSyncAvailableFilesUpdated;
         }
 
@@ -124,9 +124,9 @@ namespace WelroLio.Capsure.UI
         /// <summary>
         /// Event handler for the _syncProcessViewModel.PropertyChanged event.
         /// </summary>
-        private void OnSyncProcessStateTrackerPropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void OnSyncProcessViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "IsSyncInProgress")
+            if (e.PropertyName == SyncProcessViewModelProperties.IsSyncInProgress)
             {
                 bool currentIsSyncInProgress = _syncProcessViewModel.IsSyncInProgress;
                 if (_lastIsSyncInProgress == currentIsSyncInProgress)
@@ -149,11 +149,11 @@ namespace WelroLio.Capsure.UI
                 }
                 ForceCommandCanExecuteCheck();
             }
-            else if (e.PropertyName == "SyncStatus")
+            else if (e.PropertyName == SyncProcessViewModelProperties.SyncStatus)
             {
                 NotifySyncStatusChanged();
             }
-            else if (e.PropertyName == "IsDeviceCommandPossible")
+            else if (e.PropertyName == SyncProcessViewModelProperties.IsDeviceCommandPossible)
             {
                 NotifyPropertyChanged("StorageAvailable");
                 NotifyPropertyChanged("SerialNumber");
@@ -189,7 +189,7 @@ namespace WelroLio.Capsure.UI
         /// </summary>
         private void OnDeviceStateTrackerPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "HasActiveDevice")
+            if (e.PropertyName == DeviceStateTrackerProperties.HasActiveDevice)
             {
                 // Get the controls ready to display the device tab, because we have an attached active device
                 //

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using WelroLio.Capsure.Core.Device;
 using WelroLio.Core.Config;
+using WelroLio.Core.StateTrackers;
 using WelroLio.Core.UI;
 using WelroLio.Core.Utility;
 
@@ -106,7 +107,7 @@ namespace WelroLio.Capsure.UI
         /// </summary>
         private void OnSyncDeviceStateTrackerPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "HasActiveDevice")
+            if (e.PropertyName == DeviceStateTrackerProperties.HasActiveDevice)
             {
                 // Always close any outstanding dialogs if the device active status changes.
                 //
@@ -136,11 +137,7 @@ namespace WelroLio.Capsure.UI
         /// <returns>The dialog result value.</returns>
         public bool? ShowTopMostYesNoDialog(string caption, string text, MessageBoxImage icon)
         {
-            return ShowDialog(caption, fullDialogTitle =>
-                                           {
-                                               bool? result = _dialogShower.ShowYesNoDialog(fullDialogTitle, text, icon);
-                                               return result;
-                                           });
+            return ShowDialog(caption, fullDialogTitle => _dialogShower.ShowYesNoDialog(fullDialogTitle, text, icon));
         }
 
         /// <summary>
@@ -152,11 +149,7 @@ namespace WelroLio.Capsure.UI
         /// <returns>The dialog result value.</returns>
         public bool ShowTopMostMessageDialog(string caption, string text, MessageBoxImage icon)
         {
-            return ShowDialog(caption, fullDialogTitle =>
-                                           {
-                                               bool result = _dialogShower.ShowMessageDialog(fullDialogTitle, text, icon);
-                                               return result;
-                                           });
+            return ShowDialog(caption, fullDialogTitle => _dialogShower.ShowMessageDialog(fullDialogTitle, text, icon));
         }
 
         /// <summary>
@@ -170,12 +163,7 @@ namespace WelroLio.Capsure.UI
         public FileSaveDialogResult ShowTopMostFileSaveDialog(string dialogTitle, string fileFilter, string defaultFileName, int defaultFilterIndex = 0)
         {
             return ShowDialog(dialogTitle, fullDialogTitle =>
-                                               {
-                                                   FileSaveDialogResult result =
-                                                       _dialogShower.ShowFileSaveDialog(fullDialogTitle, fileFilter, defaultFileName,
-                                                                                        defaultFilterIndex);
-                                                   return result;
-                                               });
+                _dialogShower.ShowFileSaveDialog(fullDialogTitle, fileFilter, defaultFileName, defaultFilterIndex));
         }
 
         /// <summary>
@@ -187,12 +175,7 @@ namespace WelroLio.Capsure.UI
         public string[] ShowTopMostFileOpenDialog(string dialogTitle, string fileFilter, bool allowMultiSelect, int defaultFilterIndex)
         {
             return ShowDialog(dialogTitle, fullDialogTitle =>
-                                               {
-                                                   string[] result =
-                                                       _dialogShower.ShowFileOpenDialog(fullDialogTitle, fileFilter, allowMultiSelect,
-                                                                                        defaultFilterIndex);
-                                                   return result;
-                                               });
+                _dialogShower.ShowFileOpenDialog(fullDialogTitle, fileFilter, allowMultiSelect, defaultFilterIndex));
         }
 
         #endregion ITimedSyncDialogShower Members

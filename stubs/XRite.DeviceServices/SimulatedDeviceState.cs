@@ -13,7 +13,7 @@ namespace XRite.DeviceServices
 
         private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(SimulatedDeviceState));
 
-        /// <summary>Chip ID, e.g. "ab-0123456789ab".</summary>
+        /// <summary>The device's ID, e.g. "CAP-0001".</summary>
         public string DeviceId;
         /// <summary>Chip ID as the device reports it, 16 characters, e.g. "AB0123456789ABCD".</summary>
         public string ChipId;

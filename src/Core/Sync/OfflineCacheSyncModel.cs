@@ -251,8 +251,8 @@ namespace WelroLio.Capsure.Core.Sync
             CurrentSyncStep = SyncSteps.NotStarted;
 
             // We're only here after pushing a pre-action, which is SyncEndAction
-            var preAction = PopSyncEndAction();
-            DelegateHelper.BeginInvoke(preAction);
+            var syncEndAction = PopSyncEndAction();
+            DelegateHelper.BeginInvoke(syncEndAction);
         }
 
         #endregion

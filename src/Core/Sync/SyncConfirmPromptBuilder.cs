@@ -59,8 +59,7 @@ namespace WelroLio.Capsure.Core.Sync
         public IEnumerable<FileInfoItem> GetPromptableItems(string deviceId)
         {
             var filesAvailableForSync = _fileInfoModel.GetSyncAvailableFiles(deviceId);
-            var filesToSync = filesAvailableForSync.Where(file => !NonPromptableSyncActions.Contains(file.NextSyncAction));
-            return filesToSync;
+            return filesAvailableForSync.Where(file => !NonPromptableSyncActions.Contains(file.NextSyncAction));
         }
 
         public bool GetConfirmationText(string deviceId, out string confirmationText)

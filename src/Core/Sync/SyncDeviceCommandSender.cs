@@ -57,8 +57,7 @@ namespace WelroLio.Capsure.Core.Sync
 
         public bool BeginLockScreenForDeviceSync(string deviceId, Action endAction)
         {
-            var result = SendCommandNamed(deviceId, BeginSyncCommandName, endAction);
-            return result;
+            return SendCommandNamed(deviceId, BeginSyncCommandName, endAction);
         }
 
         public bool BeginSetSyncImage(string deviceId, Action endAction)
@@ -73,8 +72,7 @@ namespace WelroLio.Capsure.Core.Sync
                 {
                     command.Data = bitmapData;
 
-                    var result = _deviceStateTracker.SendCommandToDevice(deviceId, command, CheckResponseAndCallEndAction);
-                    return result;
+                    return _deviceStateTracker.SendCommandToDevice(deviceId, command, CheckResponseAndCallEndAction);
                 }
             }
         }
@@ -97,15 +95,13 @@ namespace WelroLio.Capsure.Core.Sync
                 command.SetArgument("Minute", value.Minute.ToString());
                 command.SetArgument("Second", value.Second.ToString());
 
-                var result = _deviceStateTracker.SendCommandToDevice(deviceId, command, CheckResponseAndCallEndAction);
-                return result;
+                return _deviceStateTracker.SendCommandToDevice(deviceId, command, CheckResponseAndCallEndAction);
             }
         }
 
         public bool BeginUnlockScreenForDeviceSync(string deviceId, Action endAction)
         {
-            var result = SendCommandNamed(deviceId, EndSyncCommandName, endAction);
-            return result;
+            return SendCommandNamed(deviceId, EndSyncCommandName, endAction);
         }
 
         public bool BeginRebootDevice(string deviceId, Action endAction)
@@ -113,8 +109,7 @@ namespace WelroLio.Capsure.Core.Sync
             StoreDesiredPostCommandAction(endAction);
             IsProcessingDeviceReboot = true;
 
-            var result = _deviceStateTracker.RebootDevice(deviceId, CheckResponseAndCallEndAction);
-            return result;
+            return _deviceStateTracker.RebootDevice(deviceId, CheckResponseAndCallEndAction);
         }
 
         public bool IsProcessingDeviceReboot { get; private set; }
@@ -137,16 +132,14 @@ namespace WelroLio.Capsure.Core.Sync
 
             // delegate callbacks can either create a devicecommandwrapper, push it on the queue of delegates with a reference to self, and then
             // pop the callback and invoke it. This basic form uses the basic version of sendcommandnamed that fires off the pop etc
-            var result = SendCommandNamed(deviceId, commandName, CheckResponseAndCallEndAction);
-            return result;
+            return SendCommandNamed(deviceId, commandName, CheckResponseAndCallEndAction);
         }
 
         public bool SendCommandNamed(string deviceId, string commandName,
             Action<IXRDeviceCommandResponseWrapper> endAction)
         {
             // however, they can also do this version with a predefined endAction - meaning the command-processing callback does not have to pop the endaction
-            var result = _deviceStateTracker.SendCommandNamed(deviceId, commandName, endAction);
-            return result;
+            return _deviceStateTracker.SendCommandNamed(deviceId, commandName, endAction);
         }
 
         private void CheckResponseAndCallEndAction(IXRDeviceCommandResponseWrapper response)

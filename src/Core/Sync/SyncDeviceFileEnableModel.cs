@@ -104,9 +104,7 @@ namespace WelroLio.Capsure.Core.Sync
                 return;
             }
 
-            var isSuccess = response.IsSuccess;
-
-            if (isSuccess)
+            if (response.IsSuccess)
             {
                 lastFileInfo.RequiresEnablingAfterSync = false;
             }

@@ -95,7 +95,7 @@ namespace WelroLio.Capsure.Core.Sync
 		private Color GetNextColorForImageDownload()
 		{
 			// find next color that doesn't have image data
-			for (; _colorsEnumerator.MoveNext(); )
+			while (_colorsEnumerator.MoveNext())
 			{
 				Color color = _colorsEnumerator.Current;
 				if (color.MeasurementImageData == null)

@@ -34,8 +34,8 @@ namespace WelroLio.Capsure.Core.Sync
 			foreach (var fileInfo in results)
 			{
 				string fileFolderAndName = _syncAppFileUtility.GetFileInSpecialSyncAppFolderSubDir(SpecialSyncAppFolders.CacheRoot, fileInfo.FileType, fileInfo.ObjectId);
-				fileInfo.LocalDataFilePath = fileFolderAndName + ".data";
-				fileInfo.LocalMetadataFilePath = fileFolderAndName + ".xml";
+				fileInfo.LocalDataFilePath = fileFolderAndName + FileLocalCacheModel.FileDataExtension;
+				fileInfo.LocalMetadataFilePath = fileFolderAndName + FileLocalCacheModel.FileMetadataExtension;
 			}
 
 			return results;

@@ -99,7 +99,7 @@ namespace WelroLio.Capsure.Core.Sync
 
 		#region ISyncExportMeasurementsModel Implementation
 
-		#region Failed Flag
+		#region Measurement Fan Deck Examination
 
 		public void ExamineMeasurementFanDecks(string deviceId, Action endAction)
 		{
@@ -422,9 +422,9 @@ namespace WelroLio.Capsure.Core.Sync
 					Log.DebugFormat("Successfully received device data, writing audio file to [{0}] ...", downloadOutputPath);
 				}
 
-				using (var written = new FileStream(downloadOutputPath, FileMode.Create, FileAccess.Write))
+				using (var fileStream = new FileStream(downloadOutputPath, FileMode.Create, FileAccess.Write))
 				{
-					written.Write(bytes, 0, bytes.Length);
+					fileStream.Write(bytes, 0, bytes.Length);
 				}
 			}
 			catch (Exception exception)

@@ -196,7 +196,7 @@ namespace WelroLio.Capsure.Core.Sync {
         }
 
         private void RebootDevice() {
-            IEnumerable<FileInfoItem> updatedFilesRequiringReboot = AllFilesUpdated.Where(lastFileUpdated => lastFileUpdated.NextSyncRebootAction == Capsure.Core.Sync.FileSyncRebootActions.RebootAfterFirstUploadStep);
+            IEnumerable<FileInfoItem> updatedFilesRequiringReboot = AllFilesUpdated.Where(lastFileUpdated => lastFileUpdated.NextSyncRebootAction == FileSyncRebootActions.RebootAfterFirstUploadStep);
             int rebootFileCount = updatedFilesRequiringReboot.Count();
             if (rebootFileCount == 0) {
                 if (IsLogInfoEnabled) {
@@ -210,7 +210,7 @@ namespace WelroLio.Capsure.Core.Sync {
                     if (IsLogDebugEnabled) {
                         Log.DebugFormat("Clearing reboot flag from file [{0}] before rebooting device ...", fileInfoRequiringReboot);
                     }
-                    fileInfoRequiringReboot.NextSyncRebootAction = Capsure.Core.Sync.FileSyncRebootActions.NoReboot;
+                    fileInfoRequiringReboot.NextSyncRebootAction = FileSyncRebootActions.NoReboot;
                 }
                 if (IsLogInfoEnabled) {
                     Log.InfoFormat("Rebooting device because {0} updated file(s) require(s) it.", rebootFileCount);

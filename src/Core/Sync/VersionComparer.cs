@@ -108,12 +108,12 @@ namespace WelroLio.Capsure.Core.Sync
                 {
                     matchVersion = new Version(match.Value);
                 }
-                catch (Exception ex0)
+                catch (Exception ex)
                 {
                     if (IsLogErrorEnabled)
                     {
                         Log.ErrorFormat("Error parsing version string [{0}], ignoring value:{1}{2}",
-                            match.Value, Environment.NewLine, ex0);
+                            match.Value, Environment.NewLine, ex);
                     }
                 }
             }
