@@ -121,8 +121,7 @@ namespace WelroLio.Capsure.Core.Sync
     {
       var command = response.Command;
 
-      var isSuccess = response.IsSuccess;
-      if (isSuccess)
+      if (response.IsSuccess)
       {
         if (IsLogDebugEnabled)
           Log.DebugFormat("Command [{0}] for file [{1}] finished successfully.", command.Name, lastFileInfo.Name);

@@ -61,8 +61,7 @@ namespace WelroLio.Capsure.Core.Sync
     public Palette ConvertAndBridge(IXRMeasurementSetWrapper measurementSet, IDeviceInfo deviceInfo)
     {
       var convertedColors = ConvertMeasuredColors(measurementSet, deviceInfo);
-      var measuredPalette = ConvertAndBridge(deviceInfo.DeviceId, convertedColors);
-      return measuredPalette;
+      return ConvertAndBridge(deviceInfo.DeviceId, convertedColors);
     }
 
     private IEnumerable<Color> ConvertMeasuredColors(IXRMeasurementSetWrapper measurementSet, IDeviceInfo deviceInfo)

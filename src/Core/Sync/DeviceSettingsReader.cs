@@ -72,16 +72,15 @@ namespace WelroLio.Capsure.Core.Sync
             var deltaEWeightFactorCString = xmlDocument.SelectSingleNode("//C").InnerText;
             var deltaEWeightFactorHString = xmlDocument.SelectSingleNode("//H").InnerText;
 
-            var deviceSettingsSet = new DeviceSettingsSet
-                                            {
-                                                MatchPerformanceTolerance = _cultureConverter.ToDouble(matchPerformanceToleranceString),
-                                                PriorityFandeckId = priorityFandeckId,
-                                                PriorityFandeckOffset = _cultureConverter.ToDouble(priorityFandeckOffsetString),
-                                                DeltaEWeightFactorL = Convert.ToInt32(deltaEWeightFactorLString),
-                                                DeltaEWeightFactorC = Convert.ToInt32(deltaEWeightFactorCString),
-                                                DeltaEWeightFactorH = Convert.ToInt32(deltaEWeightFactorHString)
-                                            };
-            return deviceSettingsSet;
+            return new DeviceSettingsSet
+            {
+                MatchPerformanceTolerance = _cultureConverter.ToDouble(matchPerformanceToleranceString),
+                PriorityFandeckId = priorityFandeckId,
+                PriorityFandeckOffset = _cultureConverter.ToDouble(priorityFandeckOffsetString),
+                DeltaEWeightFactorL = Convert.ToInt32(deltaEWeightFactorLString),
+                DeltaEWeightFactorC = Convert.ToInt32(deltaEWeightFactorCString),
+                DeltaEWeightFactorH = Convert.ToInt32(deltaEWeightFactorHString)
+            };
         }
     }
 }

@@ -226,8 +226,7 @@ namespace WelroLio.Capsure.Core.Sync
 
         public FileInfoItem Clone()
         {
-            var result = (FileInfoItem)this.MemberwiseClone();
-            return result;
+            return (FileInfoItem)MemberwiseClone();
         }
 
         public bool Equals(FileInfoItem other)

@@ -82,11 +82,11 @@ namespace WelroLio.Capsure.Core.Sync
 				}
 				else
 				{
-					var syncAvailableFile2 = localCachedFile.Clone();
-					syncAvailableFile2.LocalCachedFileInfo = localCachedFile;
-					syncAvailableFile2.IsInLocalCache = true;
+					var newSyncAvailableFile = localCachedFile.Clone();
+					newSyncAvailableFile.LocalCachedFileInfo = localCachedFile;
+					newSyncAvailableFile.IsInLocalCache = true;
 
-					syncAvailableList.Add(syncAvailableFile2);
+					syncAvailableList.Add(newSyncAvailableFile);
 				}
 			}
 
@@ -109,11 +109,11 @@ namespace WelroLio.Capsure.Core.Sync
 					}
 					else
 					{
-						var syncAvailableFile2 = onlineFile.Clone();
-						syncAvailableFile2.OnlineFileInfo = onlineFile;
-						syncAvailableFile2.IsOnline = true;
+						var newSyncAvailableFile = onlineFile.Clone();
+						newSyncAvailableFile.OnlineFileInfo = onlineFile;
+						newSyncAvailableFile.IsOnline = true;
 
-						syncAvailableList.Add(syncAvailableFile2);
+						syncAvailableList.Add(newSyncAvailableFile);
 					}
 				}
 			}
@@ -413,8 +413,7 @@ namespace WelroLio.Capsure.Core.Sync
 			// Get whether we should sync all without sync available files checked for current file type
 			if (fileType == FileTypes.Fandeck)
 			{
-				var shouldSyncAllFandecks = activeDeviceOptions.ShouldSyncAllFanDecks;
-				return !shouldSyncAllFandecks;
+				return !activeDeviceOptions.ShouldSyncAllFanDecks;
 			}
 
 			// Other file types don't have selection options that affect whether they are "selected for device sync" state
@@ -554,8 +553,7 @@ namespace WelroLio.Capsure.Core.Sync
 			// Update the online, local, and local cached lists with the latest information
 			foreach (var syncAvailableFile in syncAvailableFiles)
 			{
-				var fileToCompare = syncAvailableFile;
-				var deviceFile = deviceFiles.FirstOrDefault(x => FindMatchingFile(x, fileToCompare));
+				var deviceFile = deviceFiles.FirstOrDefault(x => FindMatchingFile(x, syncAvailableFile));
 
 				// Determine device ID
 				string deviceFileIdToUse = null;

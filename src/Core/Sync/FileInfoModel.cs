@@ -68,11 +68,11 @@ namespace WelroLio.Capsure.Core.Sync
         public IEnumerable<FileInfoItem> GetLocalCachedFiles(string deviceId, FileTypes fileType)
         {
             IList<FileInfoItem> localCachedFiles = GetLocalCachedFiles(deviceId);
-            IEnumerable<FileInfoItem> localCachedFiles2 =
+            IEnumerable<FileInfoItem> localCachedFilesOfType =
                 localCachedFiles
                     .Where(file =>
                            file.FileType == fileType);
-            return localCachedFiles2;
+            return localCachedFilesOfType;
         }
 
         public void SetLocalCachedFiles(string deviceId, IList<FileInfoItem> files)
@@ -89,11 +89,11 @@ namespace WelroLio.Capsure.Core.Sync
         public IEnumerable<FileInfoItem> GetDeviceFiles(string deviceId, FileTypes fileType)
         {
             IList<FileInfoItem> deviceFiles = GetDeviceFiles(deviceId);
-            IEnumerable<FileInfoItem> deviceFiles2 =
+            IEnumerable<FileInfoItem> deviceFilesOfType =
                 deviceFiles
                     .Where(file =>
                            file.FileType == fileType);
-            return deviceFiles2;
+            return deviceFilesOfType;
         }
 
         public void SetDeviceFiles(string deviceId, IList<FileInfoItem> files)
@@ -103,16 +103,15 @@ namespace WelroLio.Capsure.Core.Sync
 
         public IEnumerable<FileInfoItem> GetSyncAvailableFiles(string deviceId)
         {
-            IList<FileInfoItem> syncAvailableFile = SyncAvailableFileDictionary[deviceId];
-            return syncAvailableFile;
+            return SyncAvailableFileDictionary[deviceId];
         }
 
         public IEnumerable<FileInfoItem> GetSyncAvailableFiles(string deviceId, FileTypes fileType)
         {
-            IEnumerable<FileInfoItem> syncAvailableFile =
+            IEnumerable<FileInfoItem> syncAvailableFiles =
                 GetSyncAvailableFiles(deviceId);
             var syncAvailableFileForGivenType =
-                syncAvailableFile
+                syncAvailableFiles
                     .Where(file =>
                            file.FileType == fileType);
             return syncAvailableFileForGivenType;

@@ -214,15 +214,15 @@ namespace WelroLio.Capsure.Core.Sync
 
 			if (!response.IsSuccess)
 			{
-				var commandString = response.Command;
+				var command = response.Command;
 
 				if (IsLogErrorEnabled)
 				{
 					Log.ErrorFormat("Command [{0}] finished with error code [{1}].",
-									commandString.Name, response.ErrorCodeString);
+									command.Name, response.ErrorCodeString);
 				}
 
-				_syncErrorCollector.AddDeviceCommandError(commandString.Name, response.ErrorCodeString);
+				_syncErrorCollector.AddDeviceCommandError(command.Name, response.ErrorCodeString);
 				EndSync();
 
 				return;
