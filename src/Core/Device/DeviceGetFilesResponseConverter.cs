@@ -34,11 +34,11 @@ namespace WelroLio.Capsure.Core.Device
         {
             var fileInfos = new List<FileInfoItem>();
 
-            using (var responseImageArray = response.Data.CopyToArray())
+            using (var responseFileArray = response.Data.CopyToArray())
             {
-                for (var i = 0; i < responseImageArray.Count; ++i)
+                for (var i = 0; i < responseFileArray.Count; ++i)
                 {
-                    using (var imageDictionary = responseImageArray.GetDictionaryValue(i))
+                    using (var fileDictionary = responseFileArray.GetDictionaryValue(i))
                     {
                         var fileItem = new FileInfoItem
                         {
@@ -50,7 +50,7 @@ namespace WelroLio.Capsure.Core.Device
                         bool foundDeviceObjectId = false;
                         bool foundObjectId = false;
                         bool foundFileType = false;
-                        foreach (var dictionaryItem in imageDictionary.StringValueDictionary)
+                        foreach (var dictionaryItem in fileDictionary.StringValueDictionary)
                         {
                             switch (dictionaryItem.Key)
                             {

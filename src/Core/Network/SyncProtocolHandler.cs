@@ -117,7 +117,7 @@ namespace WelroLio.Capsure.Core.Network
 
     private void StartSync()
     {
-      _dispatcherWrapper.SafeDispatch(new Action(delegate
+      _dispatcherWrapper.SafeDispatch(delegate
       {
         if (_syncProcessViewModel.SyncCommand.CanExecute(null))
         {
@@ -131,7 +131,7 @@ namespace WelroLio.Capsure.Core.Network
           if (IsLogDebugEnabled)
             Log.Debug("App was notified by protocol, but cannot start full sync right now.");
         }
-      }), true);
+      }, true);
     }
 
     #endregion

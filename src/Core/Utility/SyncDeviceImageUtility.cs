@@ -51,9 +51,7 @@ namespace WelroLio.Capsure.Core.Utility
             var bitmapSource = BitmapSource.Create(100, 100, 96, 96, format, null, measurementImageData, stride);
 
             // Get image as PNG
-            var pngData = _imageUtility.ConvertImageToPngData(bitmapSource);
-
-            return pngData;
+            return _imageUtility.ConvertImageToPngData(bitmapSource);
         }
 
         #endregion
