@@ -1,7 +1,3 @@
-using System.ServiceModel;
-using log4net;
-using WelroLio.Capsure.Properties;
-
 namespace WelroLio.Capsure.Core.Sync
 {
     public enum SyncErrorGroupTypes
